@@ -1,0 +1,11 @@
+/*
+ * Empty component with no behaviour of its own.
+ */
+using UnityEngine;
+
+namespace Architecture
+{
+    public class EventSystemHelperMono : MonoBehaviour
+    {
+    }
+}

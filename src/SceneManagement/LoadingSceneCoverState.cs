@@ -1,0 +1,13 @@
+namespace Architecture.SceneManagement
+{
+    /// <summary>
+    /// Loading cover cycle: uncovered, covering, covered, uncovering.
+    /// </summary>
+    public enum LoadingSceneCoverState
+    {
+        UNCOVERED,
+        COVERING,
+        COVERED,
+        UNCOVERING
+    }
+}
