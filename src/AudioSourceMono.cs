@@ -78,7 +78,7 @@ namespace Architecture
         /// </summary>
         private void Update()
         {
-            if (IsTransVolume)
+            if (IsTransVolume || RequestedPause)
             {
                 return;
             }
@@ -148,6 +148,7 @@ namespace Architecture
         public async UniTask PlayAsync(int transitionMs = 0, bool loop = false, List<Action> onTransitionComplete = null)
         {
             destroying = false;
+            RequestedPause = false;
             audioSource.loop = loop;
             if (transitionMs<50)
             {
@@ -173,6 +174,38 @@ namespace Architecture
             // Completes only when the source stops or is destroyed, so awaiting SFX waits for the
             // clip to end.
             await UniTask.WaitUntil(() => SourceState == AudioSourceState.NOT_PLAYING, cancellationToken:this.GetCancellationTokenOnDestroy());
+        }
+
+        /// <summary>
+        /// Holds the clip where it is; a non-instant pause first fades the volume out, as StopBGM
+        /// does by default.
+        /// </summary>
+        public void Pause(bool instant = true)
+        {
+            RequestedPause = true;
+            if (instant)
+                audioSource.Pause();
+            else
+                PauseAfterFadeAsync().Forget();
+        }
+
+        private async UniTask PauseAfterFadeAsync()
+        {
+            _transCts = _transCts.RefreshEx();
+            await TransitionVolumeCoroutineAsync(0, 1000, _transCts.Token);
+            if (RequestedPause)
+                audioSource.Pause();
+        }
+
+        /// <summary>
+        /// Goes on from where the pause held the clip, at the preset's volume.
+        /// </summary>
+        public void Resume()
+        {
+            RequestedPause = false;
+            _transCts?.Cancel();
+            audioSource.volume = preset.Volume;
+            audioSource.UnPause();
         }
 
         private void FinishTransitionVolume(bool triggerTransitionCompleteEvent)

@@ -26,7 +26,7 @@ namespace Architecture
         /// </summary>
         /// <returns>New Token</returns>
         public static CancellationTokenSource RefreshAndLinkWithEx(this CancellationTokenSource tokenSource,
-            IEnumerable<CancellationToken> tokens)
+            params CancellationToken[] tokens)
         {
             return RefreshAndLinkWith(ref tokenSource, tokens);
         }
@@ -62,7 +62,7 @@ namespace Architecture
         /// If any tokens from list canceled, linked token will notify that he is canceled too.
         /// </summary>
         public static CancellationTokenSource LinkMonoTokenWithEx(this Component component,
-            IEnumerable<CancellationToken> tokens)
+            params CancellationToken[] tokens)
         {
             return LinkMonoTokenWith(component, tokens);
         }

@@ -5,7 +5,7 @@ namespace Architecture
     /// </summary>
     public enum TooltipDataInfoType
     {
-        REPLACE,
+        CHANGE,
         ADD
     }
 }

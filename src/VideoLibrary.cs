@@ -18,6 +18,11 @@ namespace Architecture
         {
             return Data.name;
         }
+
+        public override bool HasNullPropertiesInternal()
+        {
+            return Data == null;
+        }
     }
 
 

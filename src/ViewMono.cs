@@ -128,7 +128,7 @@ namespace Architecture
         /// <summary>
         /// Converge to OPENING state and wait until animation is finished
         /// </summary>
-        public async UniTask OpenAsync(CancellationToken cancellationToken)
+        public async UniTask OpenAsync(CancellationToken cancellationToken = default)
         {
             await SwitchStateToCoreAsync(ViewState.OPENED);
         }
@@ -136,7 +136,7 @@ namespace Architecture
         /// <summary>
         /// Converge to CLOSING state and wait until animation is finished
         /// </summary>
-        public async UniTask CloseAsync(CancellationToken cancellationToken)
+        public async UniTask CloseAsync(CancellationToken cancellationToken = default)
         {
             await SwitchStateToCoreAsync(ViewState.CLOSED);
         }

@@ -2,6 +2,9 @@ using UnityEngine;
 
 namespace Architecture
 {
+    /// <summary>
+    /// Window lifecycle with the in-between opening and closing states.
+    /// </summary>
     public enum ViewState
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace Architecture.Result
         public string Message { get; }
         public string InnerMessage { get; }
 
-        public Error(string message) : this(null, message)
+        public Error(string message) : this(message, null)
         {
         }
 

@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Architecture.Exceptions;
-using Architecture.Extensions;
 using Architecture.Result;
 using Cysharp.Threading.Tasks;
 using JetBrains.Annotations;

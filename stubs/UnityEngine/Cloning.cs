@@ -61,11 +61,40 @@ namespace UnityEngine
                 bool engine = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || typeof(Delegate).IsAssignableFrom(field.FieldType)) continue;
-                    bool serialized = engine || (field.IsPublic && !field.IsInitOnly) ||
-                                      field.GetCustomAttributes().Any(a => a.GetType().Name is "SerializeField" or "SerializeReference");
-                    if (!serialized || (field.IsInitOnly && !engine)) continue;
-                    field.SetValue(target, Map(field.GetValue(source), map, engine));
+                    if (IsSerialized(field, engine)) field.SetValue(target, Map(field.GetValue(source), map, engine));
+                }
+            }
+        }
+
+        private static bool IsSerialized(FieldInfo field, bool engine)
+        {
+            if (field.IsNotSerialized || typeof(Delegate).IsAssignableFrom(field.FieldType)) return false;
+            if (engine) return true;
+            return !field.IsInitOnly && (field.IsPublic ||
+                                         field.GetCustomAttributes().Any(a => a.GetType().Name is "SerializeField" or "SerializeReference"));
+        }
+
+        /// <summary>Gives the null serialized strings, lists, arrays and [Serializable] objects of game code the
+        /// empty values that Unity's serializer gives a new component or asset.</summary>
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            for (var type = target.GetType(); depth < 5 && type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(field, false) || field.GetValue(target) != null) continue;
+                    var fieldType = field.FieldType;
+                    object value = null;
+                    if (fieldType == typeof(string)) value = "";
+                    else if (fieldType.IsArray) value = Array.CreateInstance(fieldType.GetElementType(), 0);
+                    else if (fieldType.IsClass && !fieldType.IsAbstract && !typeof(Object).IsAssignableFrom(fieldType) &&
+                             (fieldType.IsSerializable || fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) &&
+                             fieldType.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        value = Activator.CreateInstance(fieldType);
+                        FillDefaults(value, depth + 1);
+                    }
+                    if (value != null) field.SetValue(target, value);
                 }
             }
         }

@@ -117,6 +117,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloning.FillDefaults(so);
             so.name = "";
             Frames.Invoke(so, "Awake");
             Frames.Invoke(so, "OnEnable");
@@ -211,6 +212,7 @@ namespace UnityEngine
                 return transform;
             }
             component = (Component)Activator.CreateInstance(type, true);
+            Cloning.FillDefaults(component);
             component.gameObject = this;
             Components.Add(component);
             if (wake) Frames.Wake(this);
