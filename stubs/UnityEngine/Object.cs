@@ -197,7 +197,7 @@ namespace UnityEngine
                     if (required != null && GetComponent(required) == null) AddComponentInternal(required, false);
                 }
             }
-            if (type == typeof(Transform) && transform is RectTransform) return transform;
+            if (type == typeof(Transform) && Components.Count > 0 && transform is RectTransform) return transform;
             Component component;
             if (typeof(Transform).IsAssignableFrom(type) && Components.Count > 0)
             {
