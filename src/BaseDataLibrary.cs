@@ -160,7 +160,7 @@ namespace Architecture
                     string.IsNullOrEmpty(sp.Value.ID))
                 .ToList()
                 .ForEach(r =>
-                    Debug.LogError("preset dictionary entry missing data " + r.Value?.Data,
+                    Debug.LogError("preset dictionary entry missing data " + r.Value.Data,
                         this));
         }
 

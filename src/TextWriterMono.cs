@@ -279,7 +279,7 @@ namespace Architecture
         {
             return (_status) switch
             {
-                TextWriterStatus.NOT_WRITING => false,
+                TextWriterStatus.STOP => false,
                 TextWriterStatus.PAUSE => false,
                 _ => true
             };
