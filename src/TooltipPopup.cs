@@ -292,9 +292,8 @@ namespace Architecture
                                   .GetComponent<Image>();
                     if (imageTooltipItemDataItem != null)
                     {
-                        // Sprites are looked up only by name; a sprite-only entry has no name to
-                        // look up and logs a warning.
-                        var sprite = imageLibrary.GetDataByName(imageTooltipItemDataItem.imageName);
+                        // An entry's own sprite is shown as is; a named one is looked up in the library.
+                        var sprite = imageTooltipItemDataItem.GetSprite() ? imageTooltipItemDataItem.GetSprite() : imageLibrary.GetDataByName(imageTooltipItemDataItem.imageName);
                         if(!sprite)
                             Debug.LogWarning($"couldn't find {imageTooltipItemDataItem.imageName} in the imageLibrary");
 
