@@ -98,6 +98,8 @@ namespace UnityEngine
             Context.Clear();
             _wakeSuspended = 0;
             Time.Reset();
+            Screen.width = 1920;
+            Screen.height = 1080;
             SceneManager.Reset();
             OnReset?.Invoke();
         }
