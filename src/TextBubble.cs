@@ -2,8 +2,8 @@
  * Shows a speech bubble panel, plays scale animations when it opens or is retyped, passes text to
  * TextWriterMono, and hides the panel when the writer's timer ends. One _cancellationTokenSource
  * is shared by the animations and the typing. Every show, type or timer-end replaces it, which
- * cancels whatever was running before. Type shows the bubble if it is hidden, subscribes the timer
- * callback once, then starts the writer with a new token.
+ * cancels whatever was running before. Type shows the bubble if it is hidden (else replaces the
+ * token), starts the writer with the bubble's token, then subscribes the timer callback once.
  */
 using System;
 using System.Threading;
@@ -220,19 +220,23 @@ public class TextBubble : MonoBehaviour
         {
             ShowBubble();
         }
+        else
+        {
+            CreateAndGetNewToken();
+        }
         
         // Empty text triggers the timer-end path at once, cancelling the shared token and hiding.
         // The text is still passed to the writer afterwards.
         if(string.IsNullOrEmpty(v))
             FinishedTimerCallback();
 
+        // The writer shares the token of the open animation that ShowBubble may have just started.
+        // TypeAsync sets the writer's callbacks to the caller's, so the bubble subscribes after it.
+        textWriterMono.TypeAsync(v, false, finishedWriting, finishedWritingTimer, _cancellationTokenSource.Token);
         // Removing before adding keeps a single timer subscription across repeated Type calls.
         textWriterMono.FinishedTimerCallback -= FinishedTimerCallback;
         textWriterMono.FinishedTimerCallback += FinishedTimerCallback;
         textWriterMono.FinishedWriting += FinishedWritingCallback;
-        // The token from CreateAndGetNewToken replaces the one ShowBubble just created, cancelling
-        // it.
-        textWriterMono.TypeAsync(v, false, finishedWriting, finishedWritingTimer, CreateAndGetNewToken().Token);
     }
 
     private CancellationTokenSource CreateAndGetNewToken()

@@ -196,7 +196,7 @@ namespace Architecture
             if (currentCollectionCharacter != null)
             {
                 if (wrapJump)
-                    outputString += currentCollectionCharacter.GetCharacterWithWrappedTags();
+                    outputString = leftTextPart += currentCollectionCharacter.GetCharacterWithWrappedTags();
                 else
                 {
                     // Removes the first matching plain character from the hidden tail, keeping the
