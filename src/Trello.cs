@@ -3,7 +3,8 @@
  * looks up the board by name among the member's boards, then finds the named list on that board or
  * creates it, and stores both ids; DoneInit then clears init so waiters stop. Board and list names
  * come from TrelloReporter.instance on first read. Cards are posted to the cards endpoint with
- * name and description as escaped query parameters, after waiting until a board id is assigned.
+ * name and description as escaped query parameters to the found or created list, after waiting until
+ * the board and list ids are assigned.
  * Responses are read with regular expressions rather than a JSON parser.
  */
 using System;
@@ -147,7 +148,7 @@ namespace Architecture
             UnityWebRequest request = UnityWebRequest.Get(BuildUrl(SingleBoardRequest + "/lists"));
             yield return request.SendWebRequest();
             MatchCollection match =
-                Regex.Matches(request.downloadHandler.text, ".id.:.(.*?(?=.,.name.:." + ListName + ".))");
+                Regex.Matches(request.downloadHandler.text, ".id.:.([^\"]*?(?=.,.name.:." + ListName + ".))");
             L.og(request.downloadHandler.text + " is a downloaded board in checkiflistexists" + match.Count);
             if (match.Count < 1)
             {
@@ -184,22 +185,21 @@ namespace Architecture
         {
             string postData = null;
 
-            // Checks once per frame until GetCurrentBoard has assigned a board id.
-            while (currentBoardId == null)
+            // Checks once per frame until the board id and the list id are assigned.
+            while (currentBoardId == null || currentListId == null)
             {
                 yield return new WaitForEndOfFrame();
             }
 
-            string temp = "5e434fcd44eb4c1e7285d191";
             // Escaping keeps spaces, & and # in the user's text from breaking the query string; a
             // null field becomes empty.
             string cardName = Uri.EscapeDataString(card.name ?? "");
             string cardDesc = Uri.EscapeDataString(card.desc ?? "");
             // The logged URL has no key or token, because BuildUrl is not applied to it.
-            L.og(CreateCardOnListRequest + "?idList=" + temp + "&name=" + cardName + "&desc=" + cardDesc);
+            L.og(CreateCardOnListRequest + "?idList=" + currentListId + "&name=" + cardName + "&desc=" + cardDesc);
             UnityWebRequest request =
                 UnityWebRequest.PostWwwForm(
-                    BuildUrl(CreateCardOnListRequest) + "&idList=" + temp + "&name=" + cardName + "&desc=" + cardDesc,
+                    BuildUrl(CreateCardOnListRequest) + "&idList=" + currentListId + "&name=" + cardName + "&desc=" + cardDesc,
                     postData);
 
             Debug.Log("Creating card  ");
