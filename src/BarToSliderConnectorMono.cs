@@ -24,11 +24,15 @@ namespace Architecture
         private float     _currentCorTarget;
         private float    _maxCorTarget;
 
+        private void OnEnable()
+        {
+            // Subscribed here and removed in OnDisable, so a re-enabled component follows the bar
+            // again.
+            barValue.ValueChanged += OnSliderValueChanged;
+        }
+
         private void Start()
         {
-            // Subscribed in Start but removed in OnDisable, so after re-enabling the component no
-            // longer receives updates.
-            barValue.ValueChanged += OnSliderValueChanged;
             // Initial sync animates toward the starting values without raising the event.
             OnSliderValueChangedWithNoEvent();
         }

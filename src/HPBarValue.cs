@@ -7,8 +7,7 @@ namespace Architecture
     public class HPBarValue : BarValue<float>, IHPHolder
     {
         /// <summary>
-        /// Damage is rounded first when _useInt is set, but with a buff source the buffed amount is
-        /// recomputed from the unrounded value.
+        /// Damage is rounded first when _useInt is set, then changed by the buff source's percent.
         /// </summary>
         public void TakeDamage(float value)
         {
@@ -20,7 +19,7 @@ namespace Architecture
                 // 20 and -50 give -30.
                 var dmgTakenPercentMod = _buffAble.GetBuffs().Where(e => e is DamageTakenModifierBuffInstance).Cast<DamageTakenModifierBuffInstance>().Sum(e => e.DamageBuffData.GetValue());
                 // With value 10 and -30 percent: -30 / 100 * 10 + 10 = 7 damage.
-                modResultDmg = dmgTakenPercentMod / 100f * value + value;
+                modResultDmg = dmgTakenPercentMod / 100f * modResultDmg + modResultDmg;
             }
 
             // Negative damage, e.g. buffs below -100 percent, is clamped to zero so damage never
