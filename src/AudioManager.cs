@@ -77,11 +77,12 @@ namespace Architecture
             bool instantPauseCurrent = true)
         {
             // CurrentBGM must be non-null when pausing; it is kept in _pausedBGM and resumed once
-            // a non-looping BGM finishes.
+            // a non-looping BGM finishes, and is no longer current so the next PlayBGM doesn't stop it.
             if (putCurrentOnPause)
             {
                 _pausedBGM = CurrentBGM;
                 _pausedBGM.Pause(instantPauseCurrent);
+                CurrentBGM = null;
             }
 
             // Unsubscribe from the old source first so finished events from a replaced source
@@ -175,6 +176,8 @@ namespace Architecture
             {
                 if (_pausedBGM != null)
                 {
+                    // The ended source would report finished again each frame and restart the resumed one.
+                    CurrentBGM.OnFinishedPlaying -= OnBGMFinishedPlaying;
                     CurrentBGM = _pausedBGM;
                     _pausedBGM = null;
                     CurrentBGM.PlayAsync().Forget();

@@ -194,7 +194,12 @@ namespace Architecture
             _transCts = _transCts.RefreshEx();
             await TransitionVolumeCoroutineAsync(0, 1000, _transCts.Token);
             if (RequestedPause)
+            {
                 audioSource.Pause();
+                // Held at the preset's volume again, so a later PlayAsync (a BGM that ends and resumes
+                // the paused one) is heard.
+                audioSource.volume = preset.Volume;
+            }
         }
 
         /// <summary>
@@ -249,6 +254,8 @@ namespace Architecture
             }
 
             audioSource.volume = target;
+            // The fade is over: cleared before the callbacks, which may start a new fade.
+            _transCts = null;
             OnTransVolumeComplete?.Invoke();
             OnTransVolumeComplete = null;
         }
