@@ -138,11 +138,11 @@ namespace Architecture.SceneManagement
                 DeactivateAllScenes();
             }
 
-            await CoverWithLoadingAsync();
-
-            // Snapshot taken after the cover but before the target loads; on failure every scene
-            // not in it, including the newly loaded one, is unloaded and these are reactivated.
+            // Snapshot taken before the cover and the target load; on failure every scene not in
+            // it, including the newly loaded one, is unloaded and these are reactivated.
             var scenesBefore = new List<SceneInformation>(ActiveScenes);
+
+            await CoverWithLoadingAsync();
 
             //Load Scene and check actions
             var loadedSceneInfo = await LoadSceneAsync(newSceneName);
