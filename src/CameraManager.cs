@@ -171,6 +171,7 @@ namespace Architecture
                 return;
 
             universalAdditionalCameraData.cameraStack.Remove(cam.GetCamera());
+            StackCameraRemoved?.Invoke(camController, cam);
         }
     }
 }

@@ -126,6 +126,8 @@ using Zenject;
                   return;
               }
 
+              if (!newCamera.CameraTag.EqualsEx(AssignTagFromCameraController)) { return; }
+
               canvas.worldCamera = newCamera.GetCamera();
           }
 
