@@ -141,7 +141,12 @@ namespace Cysharp.Threading.Tasks
                 promise.TrySetCanceled(token);
                 return new UniTask(promise);
             }
-            var registration = token.Register(() => promise.TrySetCanceled(token));
+            // A cancellation from another thread (CancelAfter's timer) is seen by the next frame's check.
+            var context = SynchronizationContext.Current;
+            var registration = token.Register(() =>
+            {
+                if (SynchronizationContext.Current == context) promise.TrySetCanceled(token);
+            });
             Frames.AddLoopItem(() =>
             {
                 if (promise.IsCompleted) return false;
@@ -153,9 +158,10 @@ namespace Cysharp.Threading.Tasks
                     promise.TrySetException(e);
                     return false;
                 }
-                if (!finished) return true;
+                if (!finished && !token.IsCancellationRequested) return true;
                 registration.Dispose();
-                promise.TrySetResult();
+                if (finished) promise.TrySetResult();
+                else promise.TrySetCanceled(token);
                 return false;
             });
             return new UniTask(promise);

@@ -147,6 +147,9 @@ namespace UnityEngine.SceneManagement
             Loaded.Clear();
             Operations.Clear();
             _building = null;
+            sceneBuilt = null;
+            sceneLoaded = null;
+            sceneUnloaded = null;
             _active = new SceneData { name = "Main", loaded = true };
             Loaded.Add(_active);
             DontDestroyOnLoadScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
