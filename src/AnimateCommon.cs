@@ -106,16 +106,12 @@ namespace Architecture
 
         public void Stop()
         {
-            // This early return ends the mutual recursion. For example, if A and B share a group,
-            // A.Stop cancels A and calls B.Stop. B.Stop cancels B and calls A.Stop, which returns
-            // here because A is already cancelled.
-            if(_cts.IsCancellationRequested)
-                return;
-         
+            // Only members not yet cancelled (or disposed) are stopped in turn, which ends the
+            // mutual recursion while an idle member still stops its running siblings.
             _cts.Cancel();
             parent.predefinedAnimations.ForEach(e =>
             {
-                if(e.corIdentifier == corIdentifier)
+                if(e.corIdentifier == corIdentifier && e._cts?.IsCancellationRequested == false)
                     e.Stop();
             });
         }

@@ -2,8 +2,8 @@
  * Makes an Image's alpha pulse between lowestX255 and highestX255, given on a 0 to 255 scale. Each
  * cycle aims at the bound farther from the current alpha and moves toward it a little every frame.
  * When that finishes, the method calls itself again, so the alpha keeps alternating until the
- * token is cancelled, the object is deactivated or it is destroyed. _cts holds the current cycle's
- * linked source, and StopFigit cancels it.
+ * token is cancelled, the object is deactivated or destroyed, or StopFigit cancels _cts, the
+ * current cycle's linked source (a newer cycle cancels it too).
  */
 using System.Threading;
 using Cysharp.Threading.Tasks;
@@ -44,7 +44,7 @@ namespace Architecture
         private void Start()
         {
             if(figitOnStart)
-                StartFidgit(default).Forget();
+                StartFidgit(this.GetCancellationTokenOnDestroy()).Forget();
         }
 
         private void Update()
@@ -102,7 +102,7 @@ namespace Architecture
                 return;
             }
             
-            if(!gameObject.activeSelf || this.GetCancellationTokenOnDestroy().IsNullOrCanceled())
+            if(!gameObject.activeSelf || this.GetCancellationTokenOnDestroy().IsNullOrCanceled() || lcts.IsCancellationRequested)
                 return;
 
             // The next cycle is started with Forget, so a caller awaiting ShowAndStart resumes
