@@ -92,12 +92,10 @@ namespace Architecture
         /// </summary>
         public void InstantiateWindowAndPushToCurrentLayer(Type type, bool dismissibleWindow)
         {
-            // A layer created here is not added to AllActiveLayers, so the window pushed into it
-            // is untracked.
             var layer = GetOrCreateCurrentLayer();
 
-            // The current layer is passed as the limit, so only layers below it are closed; if it
-            // is not in the list nothing is closed.
+            // The current layer is passed as an exclusion, so every other layer of unimportant
+            // windows is closed.
             if (dismissibleWindow)
                 CloseAllDismissibleWindows(null, layer);
                 
@@ -137,9 +135,9 @@ namespace Architecture
 
         public WindowsLayer GetOrCreateCurrentLayer()
         {
-            // The newest layer is the current one; an empty stack gives a new layer that is not
-            // yet in the list.
-            return AllActiveLayers.LastOrDefault() ?? CreateLayer();
+            // The newest layer is the current one; an empty stack gets a new, registered layer.
+            if (AllActiveLayers.Count == 0) AddLayer(CreateLayer());
+            return AllActiveLayers.Last();
         }
 
         public void PushWindowOnNewLayer(IWindow window, bool dismissibleWindow)
@@ -201,8 +199,7 @@ namespace Architecture
         }
             
         /// <summary>
-        /// The null check never triggers, since a layer is always returned; that layer may not be
-        /// tracked.
+        /// The null check never triggers, since a layer is always returned.
         /// </summary>
         public void ForcePushWindowToCurrentLayer(IWindow window) => GetOrCreateCurrentLayer()?.PushAndOpenWindow(window);
 

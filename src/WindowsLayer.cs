@@ -92,11 +92,11 @@ namespace Architecture
         }
 
         /// <summary>
-        /// True when any open window refuses the given type. With no windows open it returns false.
+        /// True when every open window accepts the given type. With no windows open it returns true.
         /// </summary>
         public bool IsAllowedTypeOfWindow(Type type)
         {
-            return allWindows.Any(e => !e.CanJoinOnLayerWindowOfType(type));
+            return allWindows.All(e => e.CanJoinOnLayerWindowOfType(type));
         }
 
         public int WindowCount => allWindows.Count;
