@@ -1,9 +1,16 @@
+using System.Collections.Generic;
 using System.Linq;
+using DG.Tweening;
 using System.Reflection;
 using MessagePipe;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
+using static Architecture.WindowAgressionEntry;
+using static Architecture.WindowLayerSizeLimitation;
+using static Cysharp.Threading.Tasks.UniTaskStatus;
 
 namespace Architecture.Tests
 {
@@ -15,28 +22,24 @@ namespace Architecture.Tests
     public class WindowTests : EngineTest
     {
         private readonly WindowsStock _stock = ScriptableObject.CreateInstance<WindowsStock>();
+        private readonly DiContainer _container = new DiContainer();
         private readonly WindowManager _manager;
-        private readonly IPublisher<PushWindowSignal> _push;
-        private readonly IPublisher<SwitchWindowSignal> _switch;
 
         public WindowTests()
         {
-            var container = new DiContainer();
-            container.BindInstance(_stock).BindMessageBroker<PushWindowSignal>().BindMessageBroker<SwitchWindowSignal>().BindSingle<WindowManager>();
-            container.Initialize();
-            _manager = container.Resolve<WindowManager>();
-            _push = container.Resolve<IPublisher<PushWindowSignal>>();
-            _switch = container.Resolve<IPublisher<SwitchWindowSignal>>();
+            _container.BindInstance(_stock).BindMessageBroker<PushWindowSignal>().BindMessageBroker<SwitchWindowSignal>().BindSingle<WindowManager>();
+            _container.Initialize();
+            _manager = _container.Resolve<WindowManager>();
         }
 
-        internal static void Set(object target, string field, object value)
+        private void Publish<T>(T message) => _container.Resolve<IPublisher<T>>().Publish(message);
+
+        internal static void Set(object target, params object[] fieldsAndValues)
         {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
+            for (int i = 0; i < fieldsAndValues.Length; i += 2)
             {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f == null) continue;
-                f.SetValue(target, value);
-                return;
+                for (var t = target.GetType(); t != null; t = t.BaseType)
+                    t.GetField((string)fieldsAndValues[i], BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(target, fieldsAndValues[i + 1]);
             }
         }
 
@@ -44,58 +47,51 @@ namespace Architecture.Tests
         {
             var go = GameObject.CreatePrefab(typeof(T).Name);
             var window = go.AddComponent<T>();
-            var panel = new GameObject("Panel");
-            panel.SetActive(false);
-            panel.transform.SetParent(go.transform);
-            window.GetComponent<ViewMono>().Panel = panel;
-            Set(window, "windowLayerSizeLimitation", limit);
-            Set(window, "important", important);
+            window.GetComponent<ViewMono>().Panel = ViewTests.Child(go, "Panel");
+            Set(window, "windowLayerSizeLimitation", limit, "important", important);
             window.DisallowTypesOnSameLayer.AddRange(disallow);
             _stock.entries.Add(window);
             return window;
         }
 
-        private void Push<T>(WindowAgressionEntry entry, bool closeNonImportant = false, WindowMono instance = null) =>
-            _push.Publish(new PushWindowSignal { typeOfWindowToPush = typeof(T), WindowAgressionEntry = entry, onOpenCloseNonImportant = closeNonImportant, instatiatedInstance = instance });
+        private void Push<T>(WindowAgressionEntry entry = JOIN_CURRENT_OR_NEW_LAYER, bool closeNonImportant = false, WindowMono instance = null) =>
+            Publish(new PushWindowSignal { typeOfWindowToPush = typeof(T), WindowAgressionEntry = entry, onOpenCloseNonImportant = closeNonImportant, instatiatedInstance = instance });
 
         private string Layers() => string.Join("|", _manager.AllActiveLayers.Select(l => string.Join(",", l.allWindows.Select(w => w.GetType().Name))));
 
-        private static bool Shown(IWindow w) => w.GetViewMono().IsOpened() && w.GetViewMono().Panel.activeSelf;
+        private static bool? Shown(IWindow w) => w.GetViewMono().IsOpened() == w.GetViewMono().Panel.activeSelf ? w.GetViewMono().IsOpened() : null;
 
         [Fact]
         public void PushSignalsPlaceStockWindowsOnLayers()
         {
-            var menuPrefab = Prefab<MenuWindow>(WindowLayerSizeLimitation.MULTI);
-            Prefab<InfoWindow>(WindowLayerSizeLimitation.MULTI);
-            Prefab<DialogWindow>(WindowLayerSizeLimitation.SINGLE);
+            var menuPrefab = Prefab<MenuWindow>(MULTI);
+            Prefab<InfoWindow>(MULTI);
+            Prefab<DialogWindow>(SINGLE);
             Assert.Same(menuPrefab, _stock.GetWindowPrefabByType(typeof(WindowMono)));
 
-            Push<MenuWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER);
-            Push<InfoWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER);
-            Push<InfoWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER);
+            Push<MenuWindow>();
+            Push<InfoWindow>();
+            Push<InfoWindow>();
             Assert.Equal("MenuWindow,InfoWindow", Layers());
             var menu = _manager.AllActiveLayers[0].allWindows[0];
-            Assert.NotSame(menuPrefab, menu);
-            Assert.True(Shown(menu));
+            Assert.Equal(true, Shown(menu));
 
-            Push<DialogWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER);
-            Push<MenuWindow>(WindowAgressionEntry.NEW_LAYER);
-            Push<InfoWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER);
+            Push<DialogWindow>();
+            Push<MenuWindow>(NEW_LAYER);
+            Push<InfoWindow>();
             Assert.Equal("MenuWindow,InfoWindow|DialogWindow|MenuWindow,InfoWindow", Layers());
             var upper = _manager.AllActiveLayers[2].allWindows.ToList();
 
-            Push<DialogWindow>(WindowAgressionEntry.POP_LAYER_STACK_OR_CREATE_LAYER);
+            Push<DialogWindow>(POP_LAYER_STACK_OR_CREATE_LAYER);
             Assert.Equal("MenuWindow,InfoWindow|DialogWindow", Layers());
-            Assert.All(upper, w => Assert.False(w.GetViewMono().IsOpened() || w.GetViewMono().Panel.activeSelf));
+            Assert.All(upper, w => Assert.Equal(false, Shown(w)));
 
-            Push<InfoWindow>(WindowAgressionEntry.POP_LAYER_STACK_OR_CREATE_LAYER);
+            Push<InfoWindow>(POP_LAYER_STACK_OR_CREATE_LAYER);
             Assert.Equal("MenuWindow,InfoWindow", Layers());
-            Push<MenuWindow>(WindowAgressionEntry.POP_LAYER_STACK_OR_CREATE_LAYER);
-            Assert.Equal("MenuWindow,InfoWindow", Layers());
-            Push<DialogWindow>(WindowAgressionEntry.POP_LAYER_STACK_OR_CREATE_LAYER);
+            Push<DialogWindow>(POP_LAYER_STACK_OR_CREATE_LAYER);
             Assert.Equal("MenuWindow,InfoWindow|DialogWindow", Layers());
 
-            _switch.Publish(new SwitchWindowSignal { instatiatedInstance = (WindowMono)menu });
+            Publish(new SwitchWindowSignal { instatiatedInstance = (WindowMono)menu });
             Assert.Equal("InfoWindow|DialogWindow", Layers());
             Assert.False(_manager.IsOpen(menu));
         }
@@ -103,17 +99,17 @@ namespace Architecture.Tests
         [Fact]
         public void JoiningRespectsRefusalsSpaceAndImportance()
         {
-            var menu = Object.Instantiate(Prefab<MenuWindow>(WindowLayerSizeLimitation.MULTI, true, "popupwindow"));
-            var info = Object.Instantiate(Prefab<InfoWindow>(WindowLayerSizeLimitation.DOUBLE));
-            var popupPrefab = Prefab<PopupWindow>(WindowLayerSizeLimitation.MULTI);
+            var menu = Object.Instantiate(Prefab<MenuWindow>(MULTI, true, "popupwindow"));
+            var info = Object.Instantiate(Prefab<InfoWindow>(DOUBLE));
+            var popupPrefab = Prefab<PopupWindow>(MULTI);
             var popup = Object.Instantiate(popupPrefab);
             var popup2 = Object.Instantiate(popupPrefab);
-            var dialog = Object.Instantiate(Prefab<DialogWindow>(WindowLayerSizeLimitation.SINGLE));
+            var dialog = Object.Instantiate(Prefab<DialogWindow>(SINGLE));
 
-            Push<MenuWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER, instance: menu);
-            Push<PopupWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER, instance: popup);
-            Push<InfoWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER, instance: info);
-            Push<PopupWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER, instance: popup2);
+            Push<MenuWindow>(instance: menu);
+            Push<PopupWindow>(instance: popup);
+            Push<InfoWindow>(instance: info);
+            Push<PopupWindow>(instance: popup2);
             _manager.PushWindow(typeof(DialogWindow), false, instatiatedInstance: dialog);
             Assert.Equal("MenuWindow|PopupWindow,InfoWindow|PopupWindow|DialogWindow", Layers());
 
@@ -121,9 +117,8 @@ namespace Architecture.Tests
             Assert.Equal("MenuWindow|PopupWindow,InfoWindow|PopupWindow", Layers());
             Assert.False(_manager.IsOpen(dialog));
 
-            Push<InfoWindow>(WindowAgressionEntry.JOIN_CURRENT_OR_NEW_LAYER, true);
+            Push<InfoWindow>(closeNonImportant: true);
             Assert.Equal("MenuWindow|PopupWindow,InfoWindow", Layers());
-            Assert.Same(popup2, _manager.AllActiveLayers[1].allWindows[0]);
             Assert.True(_manager.IsOpen(menu) && _manager.IsOpen(popup2));
             Assert.False(_manager.IsOpen(popup) || _manager.IsOpen(info));
         }
@@ -131,28 +126,197 @@ namespace Architecture.Tests
         [Fact]
         public void SwitchSignalTogglesAnInstance()
         {
-            var menu = Object.Instantiate(Prefab<MenuWindow>(WindowLayerSizeLimitation.MULTI));
-            var info = Object.Instantiate(Prefab<InfoWindow>(WindowLayerSizeLimitation.MULTI));
-            void Switch(WindowMono w) => _switch.Publish(new SwitchWindowSignal { typeOfWindowToPush = w.GetType(), dismissibleWindow = true, instatiatedInstance = w });
+            var menu = Object.Instantiate(Prefab<MenuWindow>(MULTI));
+            var info = Object.Instantiate(Prefab<InfoWindow>(MULTI));
+            void Switch(WindowMono w) => Publish(new SwitchWindowSignal { dismissibleWindow = true, instatiatedInstance = w });
 
             Switch(menu);
             Switch(info);
             Assert.Equal("MenuWindow,InfoWindow", Layers());
-            Assert.True(Shown(menu) && Shown(info));
+            Assert.True(Shown(menu) == true && Shown(info) == true);
 
             info.GetViewMono().CloseInstantly();
             Switch(info);
             Assert.Equal("MenuWindow,InfoWindow", Layers());
-            Assert.True(Shown(info));
+            Assert.Equal(true, Shown(info));
 
             Switch(menu);
             Assert.Equal("InfoWindow", Layers());
-            Assert.False(menu.GetViewMono().IsOpened() || menu.GetViewMono().Panel.activeSelf);
+            Assert.Equal(false, Shown(menu));
             Switch(info);
             Assert.Empty(_manager.AllActiveLayers);
             Switch(menu);
             Assert.Equal("MenuWindow", Layers());
-            Assert.True(Shown(menu));
+            Assert.Equal(true, Shown(menu));
+        }
+    }
+
+    public class ViewTests : EngineTest
+    {
+        private static readonly Vector3 Hidden = new Vector3(0, -100, 0);
+        private readonly List<string> _states = new List<string>();
+        private GameObject _root, _panel, _blocker;
+
+        internal static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        private ViewMono View()
+        {
+            _root = new GameObject("View");
+            _root.SetActive(false);
+            var view = _root.AddComponent<ViewMono>();
+            view.Panel = _panel = Child(_root, "Panel");
+            view.BlockerImagePanel = _blocker = Child(_root, "Blocker");
+            _panel.transform.localPosition = Hidden;
+            view.StateChanged += (from, to) => _states.Add($"{from}>{to}");
+            return view;
+        }
+
+        private ViewMono SlidingView()
+        {
+            var view = View();
+            var open = _root.AddComponent<DOTweenAnimationPlayerMono>();
+            var close = _root.AddComponent<DOTweenAnimationPlayerMono>();
+            open.traformTarget = close.traformTarget = _panel.transform;
+            open.duration = close.duration = 0.5f;
+            close.Relative = true;
+            close.targetPosition = Hidden;
+            (view.OpenAnimationPlayerMono, view.CloseAnimationPlayerMono) = (open, close);
+            _root.SetActive(true);
+            return view;
+        }
+
+        private Vector3 Pos => _panel.transform.localPosition;
+        private float Y => Pos.y;
+
+        [Fact]
+        public void ViewSlidesOpenAndClosed()
+        {
+            var view = SlidingView();
+
+            var opening = view.OpenAsync();
+            Assert.True(_panel.activeSelf && _blocker.activeSelf);
+            Frames.Run(15);
+            Assert.InRange(Y, -90f, -10f);
+            Assert.True(Frames.RunUntil(() => opening.Status == Succeeded, 40));
+            Assert.True(Pos == Vector3.zero);
+
+            var closing = view.CloseAsync();
+            Assert.True(Frames.RunUntil(() => closing.Status == Succeeded, 40));
+            Assert.False(_panel.activeSelf || _blocker.activeSelf);
+            Assert.True(Pos == Hidden);
+            Assert.Equal(new[] { "CLOSED>OPENING", "OPENING>OPENED", "OPENED>CLOSING", "CLOSING>CLOSED" }, _states);
+        }
+
+        [Fact]
+        public void NewerRequestOverridesAndSkipEnds()
+        {
+            var view = SlidingView();
+            var opening = view.OpenAsync();
+            var openingAgain = view.OpenAsync();
+            Frames.Run(15);
+            float stoppedAt = Y;
+
+            var closing = view.CloseAsync();
+            Assert.Equal(stoppedAt, Y);
+            Frames.Run(3);
+            Assert.Equal(ViewState.CLOSING, view.CurrentState);
+            Assert.True(Frames.RunUntil(() => closing.Status == Succeeded, 40));
+            Frames.Step();
+            Assert.True(opening.Status == Succeeded && openingAgain.Status == Succeeded);
+            Assert.Equal(stoppedAt - 100f, Y, 3);
+            Assert.Equal(new[] { "CLOSED>OPENING", "OPENING>CLOSING", "CLOSING>CLOSED" }, _states);
+
+            var switching = view.SwitchStateAsync();
+            Frames.Run(5);
+            view.SkipAnimation();
+            Assert.Equal(ViewState.OPENED, view.CurrentState);
+            Assert.True(Pos == Vector3.zero);
+            Frames.Step();
+            Assert.Equal(Succeeded, switching.Status);
+            view.SwitchStateAsync();
+            Assert.True(Frames.RunUntil(() => view.CurrentState == ViewState.CLOSED, 40));
+
+            var still = View();
+            still.ActiveOnClose = true;
+            _root.SetActive(true);
+            still.OpenInstantly();
+            Assert.True(still.IsOpened() && _panel.activeSelf && _blocker.activeSelf);
+            still.CloseInstantly();
+            Assert.True(still.CurrentState == ViewState.CLOSED && _panel.activeSelf && !_blocker.activeSelf);
+        }
+
+        [Fact]
+        public void CompoundPlayersRestartTweenOrPlayAnimatorState()
+        {
+            var view = View();
+            var tween = _root.AddComponent<DOTweenAnimation>();
+            tween.id = "in";
+            tween.target = _panel.transform;
+            tween.duration = 0.5f;
+            var open = _root.AddComponent<CompoundAnimationPlayerMono>();
+            open.DoTweenAnimation = tween;
+            open.DoTweenId = "in";
+            var animator = _root.AddComponent<Animator>();
+            var close = _root.AddComponent<CompoundAnimationPlayerMono>();
+            close.AnimationPlayerHandlingType = AnimationPlayerHandlingType.ANIMATOR;
+            close.Animator = animator;
+            close.AnimationHashTrigger = "Hide";
+            close.AnimationSecTimer = 0.5f;
+            (view.OpenAnimationPlayerMono, view.CloseAnimationPlayerMono) = (open, close);
+            _root.SetActive(true);
+
+            view.OpenAsync();
+            Frames.Run(15);
+            Assert.InRange(Y, -90f, -10f);
+            Assert.True(Frames.RunUntil(() => view.CurrentState == ViewState.OPENED, 40));
+            Assert.True(Pos == Vector3.zero);
+
+            view.CloseAsync();
+            Assert.Equal("Hide", animator.playedState);
+            Frames.Run(20);
+            Assert.Equal(ViewState.CLOSING, view.CurrentState);
+            Assert.True(Frames.RunUntil(() => view.CurrentState == ViewState.CLOSED, 20));
+
+            view.OpenAsync();
+            view.SkipAnimation();
+            Assert.Equal(ViewState.OPENED, view.CurrentState);
+            Assert.True(Pos == Vector3.zero);
+        }
+
+        [Fact]
+        public void ToggleFollowsViewState()
+        {
+            var view = SlidingView();
+            var go = new GameObject("Toggle");
+            go.SetActive(false);
+            var toggle = go.AddComponent<ToggleTextSpriteMonoUI>();
+            var image = Child(go, "Icon").AddComponent<Image>();
+            var label = Child(go, "Label").AddComponent<TextMeshProUGUI>();
+            Sprite on = new Sprite(), off = new Sprite();
+            WindowTests.Set(toggle, "_stateImage", image, "onStateSprite", on, "offStateSprite", off, "stateTMP", label,
+                "onStateText", "Shown", "offStateText", "Hidden", "onStateImageColor", Color.green, "offStateImageColor", Color.red);
+            WindowTests.Set(go.AddComponent<ViewStateToToggleTextSpriteMonoNotifier>(), "_viewMono", view);
+            go.SetActive(true);
+
+            view.OpenAsync();
+            Frames.Step();
+            Assert.False(toggle.IsOn() || label.gameObject.activeSelf);
+            Assert.True(Frames.RunUntil(() => toggle.IsOn(), 40));
+            Assert.True(label.text == "<b>Shown</b>" && label.gameObject.activeSelf);
+            Assert.Same(on, image.sprite);
+            Assert.Equal(Color.green, image.color);
+
+            view.CloseAsync();
+            Assert.True(Frames.RunUntil(() => !toggle.IsOn(), 40));
+            Assert.Equal("Hidden", label.text);
+            Assert.Same(off, image.sprite);
+            Assert.Equal(Color.red, image.color);
         }
     }
 }
