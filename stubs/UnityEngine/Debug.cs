@@ -6,6 +6,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
+        static Debug() => Frames.OnReset += () => isDebugBuild = true;
+
         public static bool isDebugBuild { get; set; } = true;
 
         public static void Log(object message) => Write(LogType.Log, message);
@@ -27,6 +29,8 @@ namespace UnityEngine
 
     public static class Application
     {
+        static Application() => Frames.OnReset += () => { isEditor = false; platform = RuntimePlatform.WindowsPlayer; };
+
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;

@@ -184,6 +184,12 @@ namespace UnityEngine
             Frames.Wake(this);
         }
 
+        /// <summary>Calls the named method on every component of this object, as the engine's messages do.</summary>
+        public void SendMessage(string methodName)
+        {
+            foreach (var c in Components.ToList()) Frames.Invoke(c, methodName);
+        }
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type componentType) => AddComponentInternal(componentType, true);
