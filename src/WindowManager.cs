@@ -88,7 +88,7 @@ namespace Architecture
 
         /// <summary>
         /// Creates a window of the type only if the current layer lacks one, moving to a new layer
-        /// when the window must stand alone or the layer is full.
+        /// when the window must stand alone, the layer is full, or the type is not allowed there.
         /// </summary>
         public void InstantiateWindowAndPushToCurrentLayer(Type type, bool dismissibleWindow)
         {
@@ -111,7 +111,7 @@ namespace Architecture
                         return;
                     }
 
-                    if (layer.HasSpaceForNewWindow() == false)
+                    if (layer.HasSpaceForNewWindow() == false || layer.IsAllowedTypeOfWindow(type) == false)
                     {
                         InstantiateWindowOfTypeOnNewLayer(type, dismissibleWindow);
                         return;

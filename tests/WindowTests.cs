@@ -102,12 +102,12 @@ namespace Architecture.Tests
             var menu = Object.Instantiate(Prefab<MenuWindow>(MULTI, true, "popupwindow"));
             var info = Object.Instantiate(Prefab<InfoWindow>(DOUBLE));
             var popupPrefab = Prefab<PopupWindow>(MULTI);
-            var popup = Object.Instantiate(popupPrefab);
             var popup2 = Object.Instantiate(popupPrefab);
             var dialog = Object.Instantiate(Prefab<DialogWindow>(SINGLE));
 
             Push<MenuWindow>(instance: menu);
-            Push<PopupWindow>(instance: popup);
+            Push<PopupWindow>();
+            var popup = _manager.AllActiveLayers[1].allWindows[0];
             Push<InfoWindow>(instance: info);
             Push<PopupWindow>(instance: popup2);
             _manager.PushWindow(typeof(DialogWindow), false, instatiatedInstance: dialog);
