@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
-using static Architecture.Tests.MotionTests;
 
 namespace Architecture.Tests
 {

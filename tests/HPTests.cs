@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -9,9 +8,6 @@ namespace Architecture.Tests
 {
     public class HPTests : EngineTest
     {
-        internal static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
         /// <summary>A fighter as a scene holds it: buff controller, HP holder and HP setter on one object.</summary>
         internal static GameObject Fighter(int hp)
         {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -8,9 +7,6 @@ namespace Architecture.Tests
 {
     public class MotionTests : EngineTest
     {
-        internal static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-
         private static PredefinedAnimationAnimateCommon Preset(string id, string group, TargetComponent component, Vector3 target, float speed) =>
             new PredefinedAnimationAnimateCommon { identifier = id, corIdentifier = group, component = component, targetValue = target, speed = speed, completed = new UnityEvent() };
 

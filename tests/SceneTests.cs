@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Architecture.SceneManagement;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
@@ -64,15 +63,9 @@ namespace Architecture.Tests
             spinner.SetActive(false);
             var animator = root.AddComponent<Animator>();
             LoadingSlider = root.AddComponent<Slider>();
-            foreach (var (field, value) in new (string, object)[]
-            {
-                ("ProgressSlider", LoadingSlider), ("VisibilityObjectsOnEndLoad", new List<GameObject> { spinner }),
-                ("Animators", new List<Animator> { animator }), ("CoverAnimationTime", 0.5f), ("UncoverAnimationTime", 0.25f),
-                ("CoveringAnimationHash", "Cover"), ("UncoveringAnimationHash", "Uncover")
-            })
-            {
-                typeof(LoadingSceneController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loading, value);
-            }
+            Set(loading, "ProgressSlider", LoadingSlider, "VisibilityObjectsOnEndLoad", new List<GameObject> { spinner },
+                "Animators", new List<Animator> { animator }, "CoverAnimationTime", 0.5f, "UncoverAnimationTime", 0.25f,
+                "CoveringAnimationHash", "Cover", "UncoveringAnimationHash", "Uncover");
             On(loading.CoveringUE, "covering", () => animator.playedState);
             On(loading.FullyCoveredUE, "covered", () => spinner.activeSelf);
             On(loading.UnCoveringUE, "uncovering", () => animator.playedState);

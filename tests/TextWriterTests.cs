@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using TMPro;
@@ -11,12 +10,6 @@ namespace Architecture.Tests
 {
     public class TextWriterTests : EngineTest
     {
-        private static void Set(object target, string field, object value)
-        {
-            var f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            f.SetValue(target, value is string s && f.FieldType.IsEnum ? Enum.Parse(f.FieldType, s) : value);
-        }
-
         private TextMeshProUGUI _field;
         private int _written, _timer;
 

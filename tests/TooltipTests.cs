@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -28,9 +27,6 @@ namespace Architecture.Tests
         private TooltipPopup _popup;
         private RectTransform _popupRect;
         private Transform _content;
-
-        private static void Set(object o, string field, object value) =>
-            o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
         private static GameObject Make(string name, Transform parent, Vector3 position, params System.Type[] components)
         {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using System.Reflection;
 using MessagePipe;
 using TMPro;
 using UnityEngine;
@@ -33,15 +32,6 @@ namespace Architecture.Tests
         }
 
         private void Publish<T>(T message) => _container.Resolve<IPublisher<T>>().Publish(message);
-
-        internal static void Set(object target, params object[] fieldsAndValues)
-        {
-            for (int i = 0; i < fieldsAndValues.Length; i += 2)
-            {
-                for (var t = target.GetType(); t != null; t = t.BaseType)
-                    t.GetField((string)fieldsAndValues[i], BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(target, fieldsAndValues[i + 1]);
-            }
-        }
 
         private T Prefab<T>(WindowLayerSizeLimitation limit, bool important = false, params string[] disallow) where T : WindowMono
         {
