@@ -116,22 +116,6 @@ namespace Cysharp.Threading.Tasks
             public void UnsafeOnCompleted(Action continuation) => _promise.OnCompleted(continuation);
         }
 
-        public static UniTask FromException(Exception e)
-        {
-            var promise = new Promise();
-            promise.TrySetException(e);
-            return new UniTask(promise);
-        }
-
-        public static UniTask FromCanceled(CancellationToken token = default)
-        {
-            var promise = new Promise();
-            promise.TrySetCanceled(token);
-            return new UniTask(promise);
-        }
-
-        public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
-
         /// <summary>Completes when the check returns true in a frame's loop work; cancelled with the token.</summary>
         internal static UniTask Loop(Func<bool> done, CancellationToken token)
         {
@@ -200,10 +184,6 @@ namespace Cysharp.Threading.Tasks
         public static UniTask Yield(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default) =>
             Loop(() => true, cancellationToken);
 
-        public static UniTask Yield(CancellationToken cancellationToken) => Yield(PlayerLoopTiming.Update, cancellationToken);
-
-        public static UniTask NextFrame(CancellationToken cancellationToken = default) => DelayFrame(1, PlayerLoopTiming.Update, cancellationToken);
-
         public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update,
             CancellationToken cancellationToken = default) => Loop(predicate, cancellationToken);
 
@@ -213,33 +193,14 @@ namespace Cysharp.Threading.Tasks
         }
 
         public static UniTask WhenAll(params UniTask[] tasks) => WhenAll((IEnumerable<UniTask>)tasks);
-
-        public static async UniTask<T[]> WhenAll<T>(IEnumerable<UniTask<T>> tasks)
-        {
-            var all = tasks.ToArray();
-            var results = new T[all.Length];
-            for (int i = 0; i < all.Length; i++) results[i] = await all[i];
-            return results;
-        }
     }
 
     [AsyncMethodBuilder(typeof(AsyncUniTaskMethodBuilder<>))]
     public readonly struct UniTask<T>
     {
         internal readonly Promise<T> promise;
-        private readonly T _value;
 
-        internal UniTask(Promise<T> promise)
-        {
-            this.promise = promise;
-            _value = default;
-        }
-
-        public UniTask(T value)
-        {
-            promise = null;
-            _value = value;
-        }
+        internal UniTask(Promise<T> promise) => this.promise = promise;
 
         public UniTaskStatus Status => promise?.status ?? UniTaskStatus.Succeeded;
 
@@ -253,11 +214,10 @@ namespace Cysharp.Threading.Tasks
 
             internal Awaiter(UniTask<T> task) => _task = task;
 
-            public bool IsCompleted => _task.promise == null || _task.promise.IsCompleted;
+            public bool IsCompleted => _task.promise.IsCompleted;
 
             public T GetResult()
             {
-                if (_task.promise == null) return _task._value;
                 _task.promise.ThrowIfFailed();
                 return _task.promise.result;
             }
@@ -345,8 +305,6 @@ namespace Cysharp.Threading.Tasks
             });
         }
 
-        public static void Forget<T>(this UniTask<T> task) => ((UniTask)task).Forget();
-
         public static async UniTask<bool> SuppressCancellationThrow(this UniTask task)
         {
             try
@@ -403,8 +361,6 @@ namespace Cysharp.Threading.Tasks
             else inner.OnCompleted(Pass);
             return new UniTask(promise);
         }
-
-        public static async UniTask AsUniTask(this System.Threading.Tasks.Task task) => await task;
     }
 
     public static class UnityAsyncExtensions

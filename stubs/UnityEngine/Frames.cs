@@ -242,13 +242,10 @@ namespace UnityEngine
             if (routine != null && Coroutines.Remove(routine)) routine.Finish();
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine) =>
-            Coroutines.RemoveAll(co => co.owner == owner && co.root == routine && co.Finish());
-
-        internal static void StopAll(Component owner, bool invokes = true)
+        internal static void StopAll(Component owner)
         {
             Coroutines.RemoveAll(co => co.owner == owner && co.Finish());
-            if (invokes) Invokes.RemoveAll(i => i.owner == owner);
+            Invokes.RemoveAll(i => i.owner == owner);
         }
 
         private static void RunCoroutines(bool endOfFrame)
@@ -266,9 +263,6 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             Invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            Invokes.Any(i => i.owner == owner && i.method == method);
 
         private static void RunInvokes()
         {
@@ -352,27 +346,12 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) => this.seconds = seconds;
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private Action<AsyncOperation> _completed;
         public bool isDone { get; private set; }
         public float progress { get; protected internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {
@@ -396,17 +375,14 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         private object _wait;
         private int _waitFrame;
-        private float _waitUntil;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             _stack.Push(routine);
         }
 
@@ -422,7 +398,6 @@ namespace UnityEngine
             {
                 case WaitForEndOfFrame _: return endOfFrame;
                 case null: return !endOfFrame && Time.frameCount > _waitFrame;
-                case WaitForSeconds _: return !endOfFrame && Time.time >= _waitUntil;
                 case Coroutine other: return !endOfFrame && other.done;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
                 default: return !endOfFrame && Time.frameCount > _waitFrame;
@@ -456,7 +431,6 @@ namespace UnityEngine
                 }
                 _wait = current;
                 _waitFrame = Time.frameCount;
-                if (current is WaitForSeconds wait) _waitUntil = Time.time + wait.seconds;
                 if (current is Coroutine co && co.done) continue;
                 if (current is AsyncOperation op && op.isDone) continue;
                 return;

@@ -31,7 +31,6 @@ namespace UnityEngine.SceneManagement
         public string name => data?.name;
         public int handle => data?.handle ?? 0;
         public bool isLoaded => data != null && data.loaded;
-        public int rootCount => data?.roots.Count ?? 0;
         public bool IsValid() => isLoaded;
         public GameObject[] GetRootGameObjects() => data?.roots.Where(g => !g.destroyed).ToArray() ?? Array.Empty<GameObject>();
         public bool Equals(Scene other) => handle == other.handle;
@@ -63,15 +62,7 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => Loaded.Count;
         public static Scene GetSceneAt(int index) => new Scene(Loaded[index]);
-        public static Scene GetActiveScene() => new Scene(_active);
         public static Scene GetSceneByName(string sceneName) => new Scene(Loaded.LastOrDefault(s => s.name == sceneName));
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            _active = scene.data;
-            return true;
-        }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {

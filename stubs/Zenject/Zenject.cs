@@ -59,8 +59,6 @@ namespace Zenject
             for (var t = type; t != null && t != typeof(object); t = t.BaseType) yield return t;
         }
 
-        public bool HasBinding<T>() => _bindings.ContainsKey(typeof(T));
-
         public T Resolve<T>() => (T)Resolve(typeof(T));
 
         public object Resolve(Type type)
