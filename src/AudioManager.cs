@@ -86,14 +86,14 @@ namespace Architecture
             }
 
             // Unsubscribe from the old source first so finished events from a replaced source
-            // don't trigger BGM logic.
+            // don't trigger BGM logic. The new source is subscribed by PlayNextQueuedBGM once a
+            // track plays on it: while idle it reports finished every frame.
             if (_defaultBgmAudioSourceMono != null)
             {
                 _defaultBgmAudioSourceMono.OnFinishedPlaying -= OnBGMFinishedPlaying;
             }
 
             _defaultBgmAudioSourceMono = audioSourceMono;
-            _defaultBgmAudioSourceMono.OnFinishedPlaying += OnBGMFinishedPlaying;
         }
 
         private string _currentBGMThemeTag;

@@ -139,6 +139,7 @@ namespace Architecture.Tests
             var custom = audio.CreateNewSource("cutscene music");
             audio.AssignCurrentBGMSource(custom, true, false);
             Frames.Run(30);
+            Assert.DoesNotContain(Logs, l => l.type == LogType.Exception);
             Assert.Equal(AudioSourceState.PAUSED, menu.SourceState);
             Assert.True(menu.GetAudioSource().isPlaying);
             Assert.InRange(menu.GetVolume(), 0.1f, 0.4f);
@@ -157,6 +158,24 @@ namespace Architecture.Tests
             Assert.Equal(AudioSourceState.PLAYING, menu.SourceState);
             Assert.Equal(0.5f, menu.GetVolume());
             Assert.True(Frames.RunUntil(() => menuEnded, 70));
+        }
+
+        [Fact]
+        public void AssigningASourceWithoutPauseLetsTheCurrentTrackPlayOutOnce()
+        {
+            var audio = Manager();
+            audio.PlayBGM("Calm1", false);
+            var calm = audio.CurrentBGM;
+            var ends = 0;
+            calm.OnFinishedPlaying += () => ends++;
+            Frames.Run(10);
+            audio.AssignCurrentBGMSource(audio.CreateNewSource("cutscene music"));
+            Frames.Run(20);
+            Assert.Equal(AudioSourceState.PLAYING, calm.SourceState);
+            Assert.Equal(0, ends);
+            Assert.True(Frames.RunUntil(() => ends > 0, 60));
+            Frames.Run(5);
+            Assert.Equal(AudioSourceState.NOT_PLAYING, calm.SourceState);
         }
 
         [Fact]
