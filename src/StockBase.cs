@@ -81,8 +81,7 @@ namespace Architecture
         }
 
         /// <summary>
-        /// When the runtime dictionary misses, this returns null rather than the default; the
-        /// default is returned only for a stored null value or on the editor-list path.
+        /// A missing ID or a stored null value gives the default entry on either path.
         /// </summary>
         public TStockEntry GetLibraryEntryByIDOrDefault(string id, bool useEditorList = false)
         {
@@ -102,7 +101,7 @@ namespace Architecture
                 return foundEntry ?? GetDefaultLibraryEntry();
             }
 
-            return default;
+            return GetDefaultLibraryEntry();
         }
 
         public TStockEntry GetDefaultLibraryEntry(bool useEditorList = false)

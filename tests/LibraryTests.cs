@@ -58,7 +58,7 @@ namespace Architecture.Tests
 
             Assert.Same(hero, stock.GetLibraryEntryByIDOrDefault("hERO").Sprite);
             Assert.Same(hero, stock.GetLibraryEntryByIDOrDefault("hero", true).Sprite);
-            Assert.Null(stock.GetLibraryEntryByIDOrDefault("villain"));
+            Assert.Same(fallback, stock.GetLibraryEntryByIDOrDefault("villain").Sprite);
             Assert.Same(fallback, stock.GetLibraryEntryByIDOrDefault("villain", true).Sprite);
             Assert.Same(hero, stock.GetLibraryEntryByName("HERO_IDLE").Sprite);
             Assert.True(stock.IsEntryExist(hero));
