@@ -75,7 +75,11 @@ namespace Architecture
             await StartFidgit(token);
         }
 
-        private async UniTask StartFidgit(CancellationToken token)
+        /// <summary>
+        /// The starting alpha is applied on the first cycle only; later cycles go on from where the
+        /// last one ended.
+        /// </summary>
+        private async UniTask StartFidgit(CancellationToken token, bool firstCycle = true)
         {
             if(this.IsNull() || this.GetCancellationTokenOnDestroy().IsNullOrCanceled())
                 return;
@@ -83,7 +87,7 @@ namespace Architecture
             if(gameObject == null || !gameObject.activeSelf || token.IsNullOrCanceled() || this.GetCancellationTokenOnDestroy().IsNullOrCanceled())
                 return;
         
-            if (setStarting)
+            if (setStarting && firstCycle)
             {
                 _image.color = _image.color.GetColorWithNewAlpha(ToNormalizedColor(startingX255));
             }
@@ -107,7 +111,7 @@ namespace Architecture
 
             // The next cycle is started with Forget, so a caller awaiting ShowAndStart resumes
             // after the first leg only.
-            StartFidgit(token).Forget();
+            StartFidgit(token, false).Forget();
         }
 
         private void SetOppositeTarget()

@@ -42,15 +42,19 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void ShowAndStartActivatesAndPulsesUntilItsTokenIsCancelled()
+        public void ShowAndStartActivatesAndPulsesFromTheStartingAlphaUntilItsTokenIsCancelled()
         {
             var fidgeter = Fidgeter(false);
+            fidgeter.setStarting = true;
+            fidgeter.startingX255 = 128;
             var cts = new CancellationTokenSource();
 
             fidgeter.ShowAndStart(cts.Token).Forget();
 
             Assert.True(fidgeter.gameObject.activeSelf);
+            Assert.Equal(128 / 255f, Alpha(fidgeter));
             Assert.True(Frames.RunUntil(() => Mathf.Approximately(Alpha(fidgeter), 0.2f), 100));
+            Assert.True(Frames.RunUntil(() => Mathf.Approximately(Alpha(fidgeter), 0.8f), 100));
             cts.Cancel();
             Frames.Step();
             float stopped = Alpha(fidgeter);
