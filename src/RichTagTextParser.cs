@@ -94,9 +94,9 @@ namespace Architecture
                             continue;
                         }
 
-                        // Closes the earliest opened tag of the same kind; a closing tag with
+                        // Closes the latest opened tag of the same kind; a closing tag with
                         // nothing open is dropped silently.
-                        var openedTag = activeTags.FirstOrDefault(e => e.Tag.GetType() == p.GetType());
+                        var openedTag = activeTags.LastOrDefault(e => e.Tag.GetType() == p.GetType());
 
                         if (openedTag != null)
                         {

@@ -151,7 +151,7 @@ namespace Architecture.Tests
             Assert.Equal("<b><i>A</b></i><b>B</b> <color=#FF0000>C</color>xy", chars.ToString());
 
             chars = parser.ProcessHTMLCharCollection("<color=red>a<color=blue>b</color>c</color>");
-            Assert.Equal("<color=red>a</color><color=red><color=blue>b</color></color><color=blue>c</color>",
+            Assert.Equal("<color=red>a</color><color=red><color=blue>b</color></color><color=red>c</color>",
                 chars.ToString());
         }
 
