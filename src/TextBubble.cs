@@ -2,8 +2,8 @@
  * Shows a speech bubble panel, plays scale animations when it opens or is retyped, passes text to
  * TextWriterMono, and hides the panel when the writer's timer ends. One _cancellationTokenSource
  * is shared by the animations and the typing. Every show, type or timer-end replaces it, which
- * cancels whatever was running before. Type shows the bubble if it is hidden (else replaces the
- * token), starts the writer with the bubble's token, then subscribes the timer callback once.
+ * cancels whatever was running before. Type shows the bubble (opening a hidden one, retyping a
+ * shown one), starts the writer with the bubble's token, then subscribes the timer callback once.
  */
 using System;
 using System.Threading;
@@ -216,21 +216,14 @@ public class TextBubble : MonoBehaviour
 
     public void Type(string v, Action finishedWriting, Action finishedWritingTimer)
     {
-        if (!IsShown())
-        {
-            ShowBubble();
-        }
-        else
-        {
-            CreateAndGetNewToken();
-        }
+        ShowBubble();
         
         // Empty text triggers the timer-end path at once, cancelling the shared token and hiding.
         // The text is still passed to the writer afterwards.
         if(string.IsNullOrEmpty(v))
             FinishedTimerCallback();
 
-        // The writer shares the token of the open animation that ShowBubble may have just started.
+        // The writer shares the token of the animation that ShowBubble has just started.
         // TypeAsync sets the writer's callbacks to the caller's, so the bubble subscribes after it.
         textWriterMono.TypeAsync(v, false, finishedWriting, finishedWritingTimer, _cancellationTokenSource.Token);
         // Removing before adding keeps a single timer subscription across repeated Type calls.

@@ -202,11 +202,15 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void ShowOnAShownBubbleRepopulatesAndStopEndsTyping()
+        public void TypeOrShowOnAShownBubbleRepopulatesAndStopEndsTyping()
         {
-            var (bubble, _) = Bubble("InstaHide");
+            var (bubble, writer) = Bubble("InstaHide");
             bubble.Type("Hi", null, null);
-            Assert.True(Frames.RunUntil(() => Scale == Vector3.one, 80));
+            Frames.Step();
+            bubble.Type("Hi there", null, null);
+            Assert.True(Frames.RunUntil(() => Scale == new Vector3(0.9f, 0.9f, 1f), 40));
+            Assert.True(Frames.RunUntil(() => Scale == Vector3.one, 40));
+            Assert.Equal("Hi there", writer.GetComponent<TextMeshProUGUI>().text);
 
             bubble.ShowBubble();
             Assert.True(Frames.RunUntil(() => Scale == new Vector3(0.9f, 0.9f, 1f), 40));
