@@ -35,9 +35,10 @@ namespace Architecture
         }
         public override bool CanExecute()
         {
-            // Every key must go down in this exact frame, so holding one key and then pressing
-            // another does not count; an empty key list always returns true.
-            return _keyCodes.All(key => Keyboard.current[key].wasPressedThisFrame);
+            // Every key must be down and one of them must have gone down this frame, so a held
+            // combination fires once; an empty key list never fires.
+            return _keyCodes.All(key => Keyboard.current[key].isPressed) &&
+                   _keyCodes.Any(key => Keyboard.current[key].wasPressedThisFrame);
         }
 
         public override void Execute()

@@ -26,7 +26,7 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void KeyActionRunsWhenAllItsKeysGoDownInOneFrame()
+        public void KeyActionRunsOnceWhenItsLastKeyGoesDownWhileTheOthersAreHeld()
         {
             var manager = new ActionManager();
             int updates = 0, saves = 0;
@@ -40,12 +40,19 @@ namespace Architecture.Tests
             Assert.Equal(1, updates);
             Assert.Equal("LeftCtrl + S", save.GetVisibleStringOfKeys());
             Keyboard.current.Press(Key.LeftCtrl);
+            Frames.Step();
             Keyboard.current.Press(Key.S);
             Frames.Run(3);
+            Assert.Equal(1, saves);
             Keyboard.current.Release(Key.S);
             Keyboard.current.Press(Key.S);
             Frames.Step();
-            Assert.Equal(1, saves);
+            Assert.Equal(2, saves);
+            Keyboard.current.Release(Key.LeftCtrl);
+            Keyboard.current.Release(Key.S);
+            Keyboard.current.Press(Key.S);
+            Frames.Step();
+            Assert.Equal(2, saves);
         }
 
         [Fact]
