@@ -66,7 +66,7 @@ namespace Architecture
         /// </summary>
         public void OpenInstantly()
         {
-            // Instant only means the flag; the open player still runs if assigned.
+            // Instant skips the player, so the state is reached within the call.
             SwitchStateToCoreAsync(ViewState.OPENED, instant: true).Forget();
         }
 
@@ -155,8 +155,8 @@ namespace Architecture
                 return;
             }
 
-            // A repeated request for the in-flight target just waits for it.
-            if (newTargetState == _targetState)
+            // A repeated request for the in-flight target just waits for it, unless it is instant.
+            if (newTargetState == _targetState && !instant)
             {
                 await UniTask.WaitUntil(() => CurrentState == _targetState || TaskEx.IsNullOrCanceled(this.GetCancellationTokenOnDestroy()));
                 return;
@@ -185,7 +185,7 @@ namespace Architecture
 
             CurrentAnimationPlayerMono = CurrentState == ViewState.OPENING ? OpenAnimationPlayerMono : CloseAnimationPlayerMono;
 
-            if (CurrentAnimationPlayerMono != null)
+            if (CurrentAnimationPlayerMono != null && !instant)
             {
                 await CurrentAnimationPlayerMono.PlayAsync(default);
             }

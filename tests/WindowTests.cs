@@ -204,7 +204,7 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void NewerRequestOverridesAndSkipEnds()
+        public void NewerRequestOverridesSkipEndsAndAnInstantSwitchSkipsThePlayer()
         {
             var view = SlidingView();
             var opening = view.OpenAsync();
@@ -231,6 +231,18 @@ namespace Architecture.Tests
             Assert.Equal(Succeeded, switching.Status);
             view.SwitchStateAsync();
             Assert.True(Frames.RunUntil(() => view.CurrentState == ViewState.CLOSED, 40));
+
+            view.OpenAsync();
+            Frames.Run(5);
+            float interruptedAt = Y;
+            view.CloseInstantly();
+            Assert.Equal(ViewState.CLOSED, view.CurrentState);
+            Assert.False(_panel.activeSelf || _blocker.activeSelf);
+            view.SwitchStateInstantly();
+            Assert.Equal(ViewState.OPENED, view.CurrentState);
+            Assert.True(_panel.activeSelf && _blocker.activeSelf);
+            Frames.Run(5);
+            Assert.Equal(interruptedAt, Y);
 
             var still = View();
             still.ActiveOnClose = true;
