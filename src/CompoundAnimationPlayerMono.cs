@@ -75,6 +75,16 @@ namespace Architecture
 
         public override void StopAnimation(bool complete)
         {
+            if (IsDoTweenType() && DoTweenAnimation != null)
+            {
+                // Kill leaves the target where it stopped, unless complete takes it to the end first.
+                if (complete)
+                {
+                    DoTweenAnimation.DOComplete(true);
+                }
+
+                DoTweenAnimation.DOKill();
+            }
         }
     }
 }

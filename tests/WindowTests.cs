@@ -254,7 +254,7 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void CompoundPlayersRestartTweenOrPlayAnimatorState()
+        public void CompoundPlayersRestartTweenOrPlayAnimatorStateAndStopAnInterruptedTween()
         {
             var view = View();
             var tween = _root.AddComponent<DOTweenAnimation>();
@@ -289,6 +289,28 @@ namespace Architecture.Tests
             view.SkipAnimation();
             Assert.Equal(ViewState.OPENED, view.CurrentState);
             Assert.True(Pos == Vector3.zero);
+
+            var outTween = _root.AddComponent<DOTweenAnimation>();
+            outTween.id = "out";
+            outTween.target = _panel.transform;
+            outTween.duration = 1f;
+            outTween.endValueV3 = new Vector3(0, -300, 0);
+            var slide = _root.AddComponent<CompoundAnimationPlayerMono>();
+            slide.DoTweenAnimation = outTween;
+            slide.DoTweenId = "out";
+            view.CloseAnimationPlayerMono = slide;
+            view.CloseAsync();
+            Frames.Run(10);
+            view.OpenAsync();
+            Assert.True(Frames.RunUntil(() => view.CurrentState == ViewState.OPENED, 40));
+            Frames.Run(60);
+            Assert.True(Pos == Vector3.zero);
+
+            slide.PlayAsync(default);
+            Frames.Run(5);
+            slide.StopAnimation(true);
+            Assert.True(Pos == new Vector3(0, -300, 0));
+            Assert.False(slide.Animating);
         }
 
         [Fact]

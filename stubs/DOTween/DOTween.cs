@@ -166,6 +166,13 @@ namespace DG.Tweening
 
         public void DOComplete(bool withCallbacks = false) => tween?.Complete();
 
+        /// <summary>Kills the tween where it is; the next restart makes a new one from there.</summary>
+        public void DOKill()
+        {
+            tween?.Kill();
+            tween = null;
+        }
+
         private void OnDestroy() => tween?.Kill();
     }
 }
