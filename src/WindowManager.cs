@@ -16,7 +16,9 @@ namespace Architecture
     public class WindowManager : IInitializable,IDisposable 
     {
         /// <summary>
-        /// These events are declared but nothing shown here raises them.
+        /// Raised when a layer is added to or removed from AllActiveLayers, and when a window is
+        /// pushed onto a layer or popped off it alone (windows closed with their layer are told by
+        /// LayerRemoved).
         /// </summary>
         public Action<WindowsLayer> LayerPushed;
         public Action<WindowsLayer> LayerRemoved;
@@ -24,10 +26,7 @@ namespace Architecture
         public Action<IWindow> WindowRemoved;
         
         [Inject] private ISubscriber<PushWindowSignal> pushWindowSubscriber;
-        /// <summary>
-        /// Has no Inject attribute, so Zenject leaves it unset unless something else assigns it.
-        /// </summary>
-        public IPublisher<PushWindowSignal> pushWindowPublisher;
+        [Inject] public IPublisher<PushWindowSignal> pushWindowPublisher;
         
         [Inject] private ISubscriber<SwitchWindowSignal> switchWindowSubscriber;
 
@@ -66,6 +65,7 @@ namespace Architecture
                 if (instatiatedInstance.GetViewMono().IsOpened())
                 {
                     windowsLayer.PopWindow(instatiatedInstance);
+                    WindowRemoved?.Invoke(instatiatedInstance);
                     
                     // Empty layers are dropped so that the current layer always holds windows.
                     if (windowsLayer.WindowCount == 0)
@@ -75,7 +75,7 @@ namespace Architecture
                 }
                 else
                 {
-                    windowsLayer.PushAndOpenWindow(instatiatedInstance);
+                    PushAndOpenWindow(windowsLayer, instatiatedInstance);
                 }
             }
             else
@@ -118,7 +118,7 @@ namespace Architecture
                     }
                 }
                     
-                layer.PushAndOpenWindow(InstantiateWindowOfType(type));
+                PushAndOpenWindow(layer, InstantiateWindowOfType(type));
             }
         }
 
@@ -149,7 +149,7 @@ namespace Architecture
             if (dismissibleWindow)
                 CloseAllDismissibleWindows(null,layer);
             
-            layer.PushAndOpenWindow(window);
+            PushAndOpenWindow(layer, window);
             // The layer is registered only after the window has opened, so anything searching
             // layers while it opens will not find it.
             AddLayer(layer);
@@ -159,14 +159,24 @@ namespace Architecture
         {
             // Guards against the same layer appearing twice in the stack.
             if(AllActiveLayers.Contains(windowsLayer) == false)
+            {
                 AllActiveLayers.Add(windowsLayer);
+                LayerPushed?.Invoke(windowsLayer);
+            }
         }
 
         public void RemoveLayer(WindowsLayer windowsLayer)
         {
             // Closes every window first so none stays open once its layer is gone.
             windowsLayer.PopAndCloseAllWindows();
-            AllActiveLayers.Remove(windowsLayer);
+            if (AllActiveLayers.Remove(windowsLayer))
+                LayerRemoved?.Invoke(windowsLayer);
+        }
+
+        private void PushAndOpenWindow(WindowsLayer layer, IWindow window)
+        {
+            layer.PushAndOpenWindow(window);
+            WindowPushed?.Invoke(window);
         }
 
         /// <summary>
@@ -195,13 +205,13 @@ namespace Architecture
                 }
             }
 
-            layer.PushAndOpenWindow(window);
+            PushAndOpenWindow(layer, window);
         }
             
         /// <summary>
-        /// The null check never triggers, since a layer is always returned.
+        /// Pushes onto the current layer whatever its size limit or refusals.
         /// </summary>
-        public void ForcePushWindowToCurrentLayer(IWindow window) => GetOrCreateCurrentLayer()?.PushAndOpenWindow(window);
+        public void ForcePushWindowToCurrentLayer(IWindow window) => PushAndOpenWindow(GetOrCreateCurrentLayer(), window);
 
         public void InstantiateWindowOfTypeOnNewLayer(Type type, bool dismissibleWindow)
         {
@@ -321,7 +331,7 @@ namespace Architecture
             WindowsLayer layer = new WindowsLayer();
             foreach (var window in windows)
             {
-                layer.PushAndOpenWindow(window);
+                PushAndOpenWindow(layer, window);
             }
 
             return layer;

@@ -45,7 +45,7 @@ namespace Architecture.Tests
         }
 
         private void Push<T>(WindowAgressionEntry entry = JOIN_CURRENT_OR_NEW_LAYER, bool closeNonImportant = false, WindowMono instance = null) =>
-            Publish(new PushWindowSignal { typeOfWindowToPush = typeof(T), WindowAgressionEntry = entry, onOpenCloseNonImportant = closeNonImportant, instatiatedInstance = instance });
+            _manager.pushWindowPublisher.Publish(new PushWindowSignal { typeOfWindowToPush = typeof(T), WindowAgressionEntry = entry, onOpenCloseNonImportant = closeNonImportant, instatiatedInstance = instance });
 
         private string Layers() => string.Join("|", _manager.AllActiveLayers.Select(l => string.Join(",", l.allWindows.Select(w => w.GetType().Name))));
 
@@ -114,11 +114,16 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void SwitchSignalTogglesAnInstance()
+        public void SwitchSignalTogglesAnInstanceAndTheManagerTellsOfLayersAndWindows()
         {
             var menu = Object.Instantiate(Prefab<MenuWindow>(MULTI));
             var info = Object.Instantiate(Prefab<InfoWindow>(MULTI));
             void Switch(WindowMono w) => Publish(new SwitchWindowSignal { dismissibleWindow = true, instatiatedInstance = w });
+            var told = new List<string>();
+            _manager.LayerPushed += _ => told.Add("+layer");
+            _manager.LayerRemoved += _ => told.Add("-layer");
+            _manager.WindowPushed += w => told.Add("+" + w.GetType().Name);
+            _manager.WindowRemoved += w => told.Add("-" + w.GetType().Name);
 
             Switch(menu);
             Switch(info);
@@ -138,6 +143,7 @@ namespace Architecture.Tests
             Switch(menu);
             Assert.Equal("MenuWindow", Layers());
             Assert.Equal(true, Shown(menu));
+            Assert.Equal(new[] { "+layer", "+MenuWindow", "+InfoWindow", "+InfoWindow", "-MenuWindow", "-InfoWindow", "-layer", "+layer", "+MenuWindow" }, told);
         }
     }
 
