@@ -87,7 +87,7 @@ namespace Architecture
 
             // Unsubscribe from the old source first so finished events from a replaced source
             // don't trigger BGM logic. The new source is subscribed by PlayNextQueuedBGM once a
-            // track plays on it: while idle it reports finished every frame.
+            // track plays on it: while idle it reports finished.
             if (_defaultBgmAudioSourceMono != null)
             {
                 _defaultBgmAudioSourceMono.OnFinishedPlaying -= OnBGMFinishedPlaying;

@@ -29,6 +29,7 @@ namespace Architecture
 
         private bool destroying = false;
         private bool RequestedPause;
+        private bool finishedRaised;
 
         public AudioSourceState SourceState
         {
@@ -84,9 +85,11 @@ namespace Architecture
             }
             if (audioSource != null && audioSource.isPlaying == false)
             {
-                // A looping source that stopped playing is not treated as finished.
-                if (IsLoop() == true)
+                // A looping source that stopped playing is not treated as finished, and a stopped
+                // one is reported once until it plays again.
+                if (IsLoop() == true || finishedRaised)
                     return;
+                finishedRaised = true;
                 FinishTransitionVolume(true);
                 OnFinishedPlaying?.Invoke();
                 if (destroyOnFinishedPlaying)
@@ -117,8 +120,8 @@ namespace Architecture
         {
             // Waits one frame before stopping.
             await UniTask.DelayFrame(1);
-            // Below 50 ms the stop is instant and callbacks fire at once; otherwise they are run
-            // when the fade completes.
+            // Below 50 ms the stop is instant and callbacks fire at once; otherwise the source is
+            // stopped and they are run when the fade completes.
             if (transitionMs<50)
             {
                 if (audioSource != null)
@@ -141,7 +144,7 @@ namespace Architecture
                 _targetTransVolume = 0;
                 _transitionMs = transitionMs;
                 _transCts = _transCts.RefreshEx();
-                await TransitionVolumeCoroutineAsync(0, transitionMs, _transCts.Token);
+                await TransitionVolumeCoroutineAsync(0, transitionMs, _transCts.Token, true);
             }
         }
         
@@ -149,6 +152,7 @@ namespace Architecture
         {
             destroying = false;
             RequestedPause = false;
+            finishedRaised = false;
             audioSource.loop = loop;
             if (transitionMs<50)
             {
@@ -230,7 +234,7 @@ namespace Architecture
             }
         }
         
-        private async UniTask TransitionVolumeCoroutineAsync(float target, int overMs, CancellationToken token)
+        private async UniTask TransitionVolumeCoroutineAsync(float target, int overMs, CancellationToken token, bool stopAtEnd = false)
         {
             _targetTransVolume = target;
             if (overMs > 50)
@@ -254,6 +258,9 @@ namespace Architecture
             }
 
             audioSource.volume = target;
+            // A finished fade-out stops the source before the callbacks, which may play it again.
+            if (stopAtEnd)
+                audioSource.Stop();
             // The fade is over: cleared before the callbacks, which may start a new fade.
             _transCts = null;
             OnTransVolumeComplete?.Invoke();

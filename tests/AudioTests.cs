@@ -176,6 +176,19 @@ namespace Architecture.Tests
             Assert.True(Frames.RunUntil(() => ends > 0, 60));
             Frames.Run(5);
             Assert.Equal(AudioSourceState.NOT_PLAYING, calm.SourceState);
+            Assert.Equal(1, ends);
+        }
+
+        [Fact]
+        public void AFadedStopStopsTheSourceWhenTheFadeEnds()
+        {
+            var audio = Manager();
+            audio.PlayAudioVO("Long");
+            var voice = audio.CurrentVO.Single();
+            audio.PlayAudioVO(_lib.GetSoundPresetByName("Voice"), true, 500);
+            Frames.Run(20);
+            Assert.True(voice.GetAudioSource().isPlaying);
+            Assert.True(Frames.RunUntil(() => voice == null, 20));
         }
 
         [Fact]
