@@ -212,9 +212,9 @@ namespace Architecture
 
         private bool IsDataContainedInList(TDataType data, IEnumerable<TDataType> list)
         {
-            // Calls Equals on each list item, so a null item in the list throws; OnValidateEntries
-            // keeps nulls out of entries.
-            return list.Any(e => e.Equals(data));
+            // Compares through object.Equals, so an initialized entry with an empty data slot
+            // matches nothing instead of throwing.
+            return list.Any(e => Equals(e, data));
         }
 
         private bool IsDataContainedInList(TDataType data, List<TLibraryEntry> list)

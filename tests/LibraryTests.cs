@@ -36,6 +36,21 @@ namespace Architecture.Tests
         }
 
         [Fact]
+        public void AnEntryWithAnEmptyDataSlotIsReportedAndMissingItemsAreStillAdded()
+        {
+            VideoClip intro = new("Intro"), outro = new("Outro");
+            var lib = ScriptableObject.CreateInstance<VideoLibrary>();
+            lib.entries = new List<VideoClip> { intro };
+            lib.OnValidate();
+            lib.entriesInitializedList[0].Data = null;
+            lib.entries.Add(outro);
+            lib.OnValidate();
+
+            Assert.Contains(Logs, l => l.message.StartsWith("List item Intro is missing assigned data"));
+            Assert.Equal(new[] { null, intro, outro }, lib.entriesInitializedList.Select(e => e.Data));
+        }
+
+        [Fact]
         public void ReferenceNeverRepeatsTheLastPickWhenItCan()
         {
             var entries = "abc".Select(c => new AudioLibraryEntry(AudioClip.Create(c.ToString(), 1, 1, 1, false))).ToList();
