@@ -15,9 +15,9 @@ namespace Architecture
             PercentModifier = percentModifier;
             name = "Damage dealt modifier";
             // Zero reads as an increase, e.g. 25 gives "Increase damage dealt by 25%" and -10
-            // gives "Decrease damage dealt by -10%".
+            // gives "Decrease damage dealt by 10%".
             description = percentModifier >= 0 ? "Increase " : "Decrease ";
-            description += "damage dealt by " + percentModifier + "%";
+            description += "damage dealt by " + System.Math.Abs(percentModifier) + "%";
         }
 
         public void ModifyDuration(int i)

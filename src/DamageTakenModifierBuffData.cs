@@ -14,10 +14,10 @@ namespace Architecture
             TurnDuration = turnDuration;
             PercentModifier = percentModifier;
             name = "Damage taken modifier";
-            // Zero reads as an increase; the sign stays in the number, e.g. "Decrease damage taken
-            // by -10%".
+            // Zero reads as an increase; the word carries the sign, e.g. -10 gives "Decrease
+            // damage taken by 10%".
             description = percentModifier >= 0 ? "Increase " : "Decrease ";
-            description += "damage taken by " + percentModifier + "%";
+            description += "damage taken by " + System.Math.Abs(percentModifier) + "%";
         }
 
         public void ModifyDuration(int i)
