@@ -34,11 +34,11 @@ namespace Architecture
         {
             using (var sb = ZString.CreateUtf8StringBuilder())
             {
-                // Tags are opened in list order and closed in that same order, so a char under
-                // bold then color gives "<b><color=red>x</b></color>".
+                // Tags are opened in list order and closed in reverse order, so a char under
+                // bold then color gives "<b><color=red>x</color></b>".
                 tags.ForEach(e => sb.Append(e.openingTagFullString));
                 sb.Append(character);
-                tags.ForEach(e => sb.Append($"</{e.Tag.GetClosingContentTag()}>"));
+                for (var i = tags.Count - 1; i >= 0; i--) sb.Append($"</{tags[i].Tag.GetClosingContentTag()}>");
                 return sb.ToString();
             }
         }

@@ -148,7 +148,7 @@ namespace Architecture.Tests
 
             var chars = parser.ProcessHTMLCharCollection("<b><i>A</i>B</b> <color = #FF0000>C</color>x</b>y");
             Assert.Equal("AB Cxy", chars.GetTextWithoutTags());
-            Assert.Equal("<b><i>A</b></i><b>B</b> <color=#FF0000>C</color>xy", chars.ToString());
+            Assert.Equal("<b><i>A</i></b><b>B</b> <color=#FF0000>C</color>xy", chars.ToString());
 
             chars = parser.ProcessHTMLCharCollection("<color=red>a<color=blue>b</color>c</color>");
             Assert.Equal("<color=red>a</color><color=red><color=blue>b</color></color><color=red>c</color>",
