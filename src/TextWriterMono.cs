@@ -67,6 +67,7 @@ namespace Architecture
         public void Cancel()
         {
             _writingCts.CancelDisposeEx();
+            _writingCts = null;
         }
 
         void Awake()
@@ -145,15 +146,14 @@ namespace Architecture
 
         void TextUpdate()
         {
-            // The tick runs for the component's whole lifetime; only the TYPING status lets it
-            // write.
-            if (_status != TextWriterStatus.TYPING)
+            // The tick runs for the component's whole lifetime; only the TYPING status with an
+            // uncancelled writing token lets it write.
+            if (!IsTyping())
                 return;
             switch (writingMethod)
             {
                 case TextWriterMethod.INSTANT:
-                    textfield.SetText(_initialTextToWrite);
-                    _status = TextWriterStatus.STOP;
+                    StopWithTimerAsync(default).Forget();
                     break;
                 case TextWriterMethod.TYPEWRITER:
                     if (!richTagSupport)
@@ -232,8 +232,8 @@ namespace Architecture
             SetTextToWrite(text);
             _status = TextWriterStatus.TYPING;
             // Completes when typing stops, via the tick or StopWithTimerAsync; cancelling the
-            // token ends the wait without stopping the tick.
-            await UniTask.WaitUntil(() => _status != TextWriterStatus.TYPING, cancellationToken: token);
+            // token, Cancel or destroy ends the wait and the typing.
+            await UniTask.WaitUntil(() => _status != TextWriterStatus.TYPING, cancellationToken: _writingCts.Token);
         }
 
         /// <summary>

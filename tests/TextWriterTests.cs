@@ -53,6 +53,8 @@ namespace Architecture.Tests
             Assert.Equal("Hello <b>you</b>", _field.text);
             Assert.False(writer.IsTyping());
             Assert.Equal(UniTaskStatus.Succeeded, task.Status);
+            Assert.Equal(1, _written);
+            Assert.True(Frames.RunUntil(() => _timer == 1, 70));
 
             Type(writer, "");
             Type(writer, null);
@@ -126,7 +128,7 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void CancellingTheCallersTokenEndsTheWaitButNotTheTyping()
+        public void CancellingTheCallersTokenCancelOrDestroyEndsTheWaitAndTheTyping()
         {
             var writer = ActiveWriter(TextWriterMethod.TYPEWRITER);
             var cts = new CancellationTokenSource();
@@ -137,8 +139,22 @@ namespace Architecture.Tests
 
             Assert.Equal(UniTaskStatus.Canceled, task.Status);
             Assert.False(writer.IsTyping());
-            Assert.True(Frames.RunUntil(() => _written == 1, 10));
-            Assert.Equal("Words", _field.text);
+            Frames.Run(10);
+            Assert.Equal("W<color=#00000000>ords</color>", _field.text);
+
+            task = Type(writer, "More");
+            Frames.Step();
+            writer.Cancel();
+            Frames.Run(10);
+            Assert.Equal(UniTaskStatus.Canceled, task.Status);
+            Assert.Equal("M<color=#00000000>ore</color>", _field.text);
+
+            task = Type(writer, "Last");
+            Frames.Step();
+            UnityEngine.Object.Destroy(writer.gameObject);
+            Frames.Run(10);
+            Assert.Equal(UniTaskStatus.Canceled, task.Status);
+            Assert.Equal(0, _written);
         }
 
         [Fact]
