@@ -142,7 +142,7 @@ namespace Architecture
 
                 if (htmlTag.IsClosingTagInText(text, out var closingTag))
                 {
-                    sb.Append(text.Replace(closingTag, replacementText));
+                    sb.Replace(closingTag, replacementText);
                 }
 
                 return sb.ToString();

@@ -76,6 +76,8 @@ public class TextBubble : MonoBehaviour
         _cancellationTokenSource?.Cancel();
         _cancellationTokenSource?.Dispose();
         _cancellationTokenSource = null;
+        textWriterMono.FinishedTimerCallback -= FinishedTimerCallback;
+        textWriterMono.FinishedWriting -= FinishedWritingCallback;
     }
 
     public void ShowBubble()
@@ -226,9 +228,10 @@ public class TextBubble : MonoBehaviour
         // The writer shares the token of the animation that ShowBubble has just started.
         // TypeAsync sets the writer's callbacks to the caller's, so the bubble subscribes after it.
         textWriterMono.TypeAsync(v, false, finishedWriting, finishedWritingTimer, _cancellationTokenSource.Token);
-        // Removing before adding keeps a single timer subscription across repeated Type calls.
+        // Removing before adding keeps single subscriptions across repeated Type calls.
         textWriterMono.FinishedTimerCallback -= FinishedTimerCallback;
         textWriterMono.FinishedTimerCallback += FinishedTimerCallback;
+        textWriterMono.FinishedWriting -= FinishedWritingCallback;
         textWriterMono.FinishedWriting += FinishedWritingCallback;
     }
 

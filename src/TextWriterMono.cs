@@ -51,7 +51,7 @@ namespace Architecture
 
         private void OnValidate()
         {
-            if (assignOnInspectorChange) Assign();
+            if (assignOnInspectorChange && richTagTextParserMono != null) Assign();
             if (richTagTextParserMono == null)
                 Debug.LogError("Lacks rich tag parsing component. Add component. ", this);
         }
@@ -79,6 +79,7 @@ namespace Architecture
         void OnDestroy()
         {
             _writingCts?.CancelDisposeEx();
+            _timerCts?.Cancel();
         }
 
         void Start()
