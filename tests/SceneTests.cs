@@ -131,6 +131,18 @@ namespace Architecture.Tests
         }
 
         [Fact]
+        public void TransitionToAnUnknownSceneFailsAndLeavesLaterTransitionsRunning()
+        {
+            var failed = System.TransitionSceneAsync("Nowhere", LoadSceneMode.Additive);
+            Finish(failed);
+            Assert.Equal(UniTaskStatus.Faulted, failed.Status);
+            Assert.False(System.IsSceneTransitioning || GlobalActionBlocker.InProgress);
+
+            Finish(System.TransitionSceneAsync("Game", LoadSceneMode.Single));
+            Assert.Contains("Game activated", Log);
+        }
+
+        [Fact]
         public void AdditiveTransitionKeepsOldScenesAndReleasesWhatWaitedOnTheBlocker()
         {
             var transition = System.TransitionSceneAsync("Game", LoadSceneMode.Additive, null,

@@ -131,51 +131,57 @@ namespace Architecture.SceneManagement
             _globalActionBlocker.AddAction(this);
             Started?.Invoke(this);
             IsSceneTransitioning = true;
-            await UniTask.DelayFrame(1);
-
-            if (loadSceneMode == LoadSceneMode.Single)
+            try
             {
-                DeactivateAllScenes();
-            }
+                await UniTask.DelayFrame(1);
 
-            // Snapshot taken before the cover and the target load; on failure every scene not in
-            // it, including the newly loaded one, is unloaded and these are reactivated.
-            var scenesBefore = new List<SceneInformation>(ActiveScenes);
-
-            await CoverWithLoadingAsync();
-
-            //Load Scene and check actions
-            var loadedSceneInfo = await LoadSceneAsync(newSceneName);
-
-            // Runs after the target scene is loaded and initialized but before it is activated,
-            // while the loading cover is still shown.
-            var actionResult = await RunLoadActionAsync(progress, actionsDuringLoad);
-
-            //Unload and Deactivate stuff & Cover before show new scene
-            if (actionResult.Success)
-            {
                 if (loadSceneMode == LoadSceneMode.Single)
                 {
-                    // Keeps only the new scene; the loading scene is skipped here and removed
-                    // afterwards by UncoverAndUnloadLoadingAsync.
-                    await UnloadAllExceptScenesAsync(new List<SceneInformation>() { loadedSceneInfo });
+                    DeactivateAllScenes();
                 }
 
-                await UncoverAndUnloadLoadingAsync();
+                // Snapshot taken before the cover and the target load; on failure every scene not in
+                // it, including the newly loaded one, is unloaded and these are reactivated.
+                var scenesBefore = new List<SceneInformation>(ActiveScenes);
 
-                ActivateScene(loadedSceneInfo.GetScene().Value);
+                await CoverWithLoadingAsync();
+
+                //Load Scene and check actions
+                var loadedSceneInfo = await LoadSceneAsync(newSceneName);
+
+                // Runs after the target scene is loaded and initialized but before it is activated,
+                // while the loading cover is still shown.
+                var actionResult = await RunLoadActionAsync(progress, actionsDuringLoad);
+
+                //Unload and Deactivate stuff & Cover before show new scene
+                if (actionResult.Success)
+                {
+                    if (loadSceneMode == LoadSceneMode.Single)
+                    {
+                        // Keeps only the new scene; the loading scene is skipped here and removed
+                        // afterwards by UncoverAndUnloadLoadingAsync.
+                        await UnloadAllExceptScenesAsync(new List<SceneInformation>() { loadedSceneInfo });
+                    }
+
+                    await UncoverAndUnloadLoadingAsync();
+
+                    ActivateScene(loadedSceneInfo.GetScene().Value);
+                }
+                else
+                {
+                    await UnloadAllExceptScenesAsync(scenesBefore);
+                    await UncoverAndUnloadLoadingAsync();
+                    // Previous scenes are reactivated only after the loading scene is gone, as the new
+                    // scene is on the success path.
+                    scenesBefore.ForEach(e => ActivateScene(e.GetScene().Value));
+                }
             }
-            else
+            finally
             {
-                await UnloadAllExceptScenesAsync(scenesBefore);
-                await UncoverAndUnloadLoadingAsync();
-                // Previous scenes are reactivated only after the loading scene is gone, as the new
-                // scene is on the success path.
-                scenesBefore.ForEach(e => ActivateScene(e.GetScene().Value));
+                // Reached on failure too, so the blocker is released and later transitions run.
+                IsSceneTransitioning = false;
+                Finished?.Invoke(this);
             }
-
-            IsSceneTransitioning = false;
-            Finished?.Invoke(this);
         }
 
         /// <summary>
