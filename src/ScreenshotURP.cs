@@ -105,8 +105,8 @@ namespace Architecture
                 Debug.LogError("Take screenshot error " +  e);
             }
             
-            // On timeout the render handler is still subscribed and may capture later, but this
-            // call has already returned null.
+            // On timeout the render handler is still subscribed, so it is removed here.
+            RenderPipelineManager.endCameraRendering -= EndCameraRendering;
             cts.Dispose();
                 
             return captured;

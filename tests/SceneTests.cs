@@ -295,14 +295,22 @@ namespace Architecture.Tests
         }
 
         [Fact]
-        public void ScreenshotWithoutOverlayGivesNullAfterASecond()
+        public void ScreenshotWithoutOverlayGivesNullAfterASecondAndTakesNothingLater()
         {
             Cam("main", CameraRenderType.Base);
-            var shot = ScreenshotURP.TakeScreenshotTexture2DFromNonBaseRenderTypeAsync();
+            var ui = Cam("ui", CameraRenderType.Overlay, "ui", 1f);
+            ui.gameObject.layer = LayerMask.NameToLayer("UI");
+            ui.gameObject.AddComponent<Probe>();
+            Frames.Step();
+            var shot = ScreenshotURP.TakeScreenshotTexture2DFromNonBaseRenderTypeAsync(true);
             Assert.True(Frames.RunUntil(() => shot.Status != UniTaskStatus.Pending, 3000));
 
             Assert.Null(shot.GetAwaiter().GetResult());
             Assert.Contains(Logs, l => l.type == LogType.Error && l.message.StartsWith("TakeScreenshot error"));
+            Log.Clear();
+            Cam("world", CameraRenderType.Overlay, "world", 2f);
+            Frames.Run(3);
+            Assert.Empty(Log);
         }
     }
 }
