@@ -19,6 +19,27 @@ namespace Architecture
         {
             Texture2D captured = null;
             
+            Dictionary<Camera, bool> states = new Dictionary<Camera, bool>();
+                
+            if (turnOffUI)
+            {
+                UnityEngine.Object.FindObjectsOfType<Camera>()
+                    .ToList()
+                    .ForEach(e =>
+                    {
+                        if (e.gameObject.layer == LayerMask.NameToLayer("UI"))
+                        {
+                            // Records the GameObject's active state, which the restore below
+                            // applies again.
+                            states.Add(e,e.gameObject.activeSelf);
+                            
+                            // Turned off before any camera renders, so no UI reaches the buffer
+                            // read in the callback.
+                            e.gameObject.SetActive(false);
+                        }
+                    });
+            }
+
             // Capture has to happen inside the render callback so the overlay output is present in
             // the read-back buffer.
             RenderPipelineManager.endCameraRendering += EndCameraRendering;
@@ -26,8 +47,8 @@ namespace Architecture
             void EndCameraRendering(ScriptableRenderContext arg1, Camera arg2)
             {
                 // Skips base cameras so the read includes at least one overlay pass; a camera
-                // without URP additional data would throw here.
-                if (arg2.GetComponent<UniversalAdditionalCameraData>().renderType == CameraRenderType.Base)
+                // without URP additional data renders as a base and is skipped too.
+                if (arg2.GetComponent<UniversalAdditionalCameraData>()?.renderType != CameraRenderType.Overlay)
                 {
                     return;
                 }
@@ -43,28 +64,6 @@ namespace Architecture
                 // cameras render this frame.
                 RenderPipelineManager.endCameraRendering -= EndCameraRendering;
 
-                Dictionary<Camera, bool> states = new Dictionary<Camera, bool>();
-                    
-                if (turnOffUI)
-                {
-                    UnityEngine.Object.FindObjectsOfType<Camera>()
-                        .ToList()
-                        .ForEach(e =>
-                        {
-                            if (e.gameObject.layer == LayerMask.NameToLayer("UI"))
-                            {
-                                // Records the camera's enabled flag, yet the restore below applies
-                                // it to the whole GameObject's active state.
-                                states.Add(e,e.enabled);
-                                
-                                // Turning these off here affects only later rendering; what this
-                                // camera already drew is still in the buffer read below.
-                                e.gameObject.SetActive(false);
-                            }
-                        });
-                }
-
-                    
                 int width = Screen.width;
                 int height = Screen.height;
                 // The texture is full screen size, so memory grows with resolution, e.g. 1920x1080
@@ -79,11 +78,6 @@ namespace Architecture
                 texture.Apply();
 
                 captured = texture;
-                    
-                foreach (var (key,value) in states)
-                {
-                    key.gameObject.SetActive(value);
-                }
             }
 
             var cts = new CancellationTokenSource();
@@ -107,6 +101,10 @@ namespace Architecture
             
             // On timeout the render handler is still subscribed, so it is removed here.
             RenderPipelineManager.endCameraRendering -= EndCameraRendering;
+            foreach (var (key,value) in states)
+            {
+                key.gameObject.SetActive(value);
+            }
             cts.Dispose();
                 
             return captured;

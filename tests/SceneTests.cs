@@ -4,6 +4,7 @@ using Architecture.SceneManagement;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -282,8 +283,13 @@ namespace Architecture.Tests
             var ui = Cam("ui", CameraRenderType.Overlay, "ui", 1f);
             ui.gameObject.layer = LayerMask.NameToLayer("UI");
             ui.gameObject.AddComponent<Probe>();
+            var uiOff = Cam("ui off", CameraRenderType.Overlay, "ui", 1.5f);
+            uiOff.gameObject.layer = LayerMask.NameToLayer("UI");
             Cam("world", CameraRenderType.Overlay, "world", 2f);
+            new GameObject("preview", typeof(Camera));
             Frames.Step();
+            uiOff.GetCamera().enabled = false;
+            RenderPipelineManager.endCameraRendering += (_, cam) => { if (cam == ui.GetCamera()) Log.Add("ui rendered"); };
             Log.Clear();
 
             var shot = ScreenshotURP.TakeScreenshotTexture2DFromNonBaseRenderTypeAsync(true);
@@ -291,7 +297,9 @@ namespace Architecture.Tests
             var texture = shot.GetAwaiter().GetResult();
 
             Assert.Equal((Screen.width, Screen.height), (texture.width, texture.height));
-            Assert.Equal(new[] { "probe off", "probe on" }, Log);
+            Assert.Equal(new[] { "probe off", "probe on", "ui rendered" }, Log);
+            Assert.True(uiOff.gameObject.activeSelf);
+            Assert.DoesNotContain(Logs, l => l.type == LogType.Exception);
         }
 
         [Fact]
