@@ -13,12 +13,15 @@ namespace Architecture
         public static Texture2D Scaled(Texture2D src, int width, int height, FilterMode mode = FilterMode.Trilinear)
         {
             Rect texR = new Rect(0,0,width,height);
-            _gpu_scale(src,width,height,mode);
+            RenderTexture previous = RenderTexture.active;
+            RenderTexture rtt = _gpu_scale(src,width,height,mode);
 
             //Get rendered data back to a new texture
             Texture2D result = new Texture2D(width, height, TextureFormat.ARGB32, true);
             result.Reinitialize(width, height);
             result.ReadPixels(texR,0,0,true);
+            RenderTexture.active = previous;
+            UnityEngine.Object.Destroy(rtt);
             return result;
         }
 
@@ -28,19 +31,22 @@ namespace Architecture
         public static void Scale(Texture2D tex, int width, int height, FilterMode mode = FilterMode.Trilinear)
         {
             Rect texR = new Rect(0,0,width,height);
-            _gpu_scale(tex,width,height,mode);
+            RenderTexture previous = RenderTexture.active;
+            RenderTexture rtt = _gpu_scale(tex,width,height,mode);
 
             // Update new texture
             tex.Reinitialize(width, height);
             tex.ReadPixels(texR,0,0,true);
             tex.Apply(true);
+            RenderTexture.active = previous;
+            UnityEngine.Object.Destroy(rtt);
         }
         
         /// <summary>
         /// Leaves the new render texture set as the render target, because ReadPixels reads from
-        /// there afterwards. The render texture is not released.
+        /// there afterwards. The caller then restores the previous target and destroys it.
         /// </summary>
-        static void _gpu_scale ( Texture2D src, int width, int height, FilterMode fmode )
+        static RenderTexture _gpu_scale ( Texture2D src, int width, int height, FilterMode fmode )
         {
             //We need the source texture in VRAM because we render with it
             src.filterMode = fmode;
@@ -59,6 +65,7 @@ namespace Architecture
             GL.Clear(true,true,new Color(0,0,0,0));
             // Draws the texture stretched over the full target.
             Graphics.DrawTexture(new Rect(0,0,1,1), src);
+            return rtt;
         }
 
         public static string EncodeToJPGBase64(Texture2D previewImage)

@@ -70,8 +70,10 @@ namespace Architecture.Tests
             var src = new Texture2D(2, 2);
             src.SetPixels(new[] { Color.red, Color.green, Color.blue, Color.white });
             var big = TextureEx.Scaled(src, 4, 2);
+            Assert.Null(RenderTexture.active);
             for (int i = 0; i < 8; i++) Assert.Equal(src.GetPixel(i % 4 / 2, i / 4), big.GetPixel(i % 4, i / 4));
             TextureEx.Scale(src, 1, 1);
+            Assert.Null(RenderTexture.active);
             Assert.Equal((1, 1, Color.white), (src.width, src.height, src.GetPixel(0, 0)));
 
             var image = new Texture2D(8, 8);
