@@ -81,6 +81,7 @@ namespace Architecture
                 }
                 else
                 {
+                    _cameraManager.OnBaseCameraChanged -= AddThisToCameraManagerStackCamera;
                     _cameraManager.RemoveStackCameraFromBase(this);
                 }
             }
