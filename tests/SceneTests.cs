@@ -4,6 +4,7 @@ using Architecture.SceneManagement;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -128,6 +129,18 @@ namespace Architecture.Tests
                 "unloaded Loading", "Boot activated"
             }, Log);
             Assert.False(System.IsSceneTransitioning || GlobalActionBlocker.InProgress);
+        }
+
+        [Fact]
+        public void TransitionToAnUnknownSceneFailsAndLeavesLaterTransitionsRunning()
+        {
+            var failed = System.TransitionSceneAsync("Nowhere", LoadSceneMode.Additive);
+            Finish(failed);
+            Assert.Equal(UniTaskStatus.Faulted, failed.Status);
+            Assert.False(System.IsSceneTransitioning || GlobalActionBlocker.InProgress);
+
+            Finish(System.TransitionSceneAsync("Game", LoadSceneMode.Single));
+            Assert.Contains("Game activated", Log);
         }
 
         [Fact]
@@ -270,8 +283,13 @@ namespace Architecture.Tests
             var ui = Cam("ui", CameraRenderType.Overlay, "ui", 1f);
             ui.gameObject.layer = LayerMask.NameToLayer("UI");
             ui.gameObject.AddComponent<Probe>();
+            var uiOff = Cam("ui off", CameraRenderType.Overlay, "ui", 1.5f);
+            uiOff.gameObject.layer = LayerMask.NameToLayer("UI");
             Cam("world", CameraRenderType.Overlay, "world", 2f);
+            new GameObject("preview", typeof(Camera));
             Frames.Step();
+            uiOff.GetCamera().enabled = false;
+            RenderPipelineManager.endCameraRendering += (_, cam) => { if (cam == ui.GetCamera()) Log.Add("ui rendered"); };
             Log.Clear();
 
             var shot = ScreenshotURP.TakeScreenshotTexture2DFromNonBaseRenderTypeAsync(true);
@@ -279,18 +297,28 @@ namespace Architecture.Tests
             var texture = shot.GetAwaiter().GetResult();
 
             Assert.Equal((Screen.width, Screen.height), (texture.width, texture.height));
-            Assert.Equal(new[] { "probe off", "probe on" }, Log);
+            Assert.Equal(new[] { "probe off", "probe on", "ui rendered" }, Log);
+            Assert.True(uiOff.gameObject.activeSelf);
+            Assert.DoesNotContain(Logs, l => l.type == LogType.Exception);
         }
 
         [Fact]
-        public void ScreenshotWithoutOverlayGivesNullAfterASecond()
+        public void ScreenshotWithoutOverlayGivesNullAfterASecondAndTakesNothingLater()
         {
             Cam("main", CameraRenderType.Base);
-            var shot = ScreenshotURP.TakeScreenshotTexture2DFromNonBaseRenderTypeAsync();
+            var ui = Cam("ui", CameraRenderType.Overlay, "ui", 1f);
+            ui.gameObject.layer = LayerMask.NameToLayer("UI");
+            ui.gameObject.AddComponent<Probe>();
+            Frames.Step();
+            var shot = ScreenshotURP.TakeScreenshotTexture2DFromNonBaseRenderTypeAsync(true);
             Assert.True(Frames.RunUntil(() => shot.Status != UniTaskStatus.Pending, 3000));
 
             Assert.Null(shot.GetAwaiter().GetResult());
             Assert.Contains(Logs, l => l.type == LogType.Error && l.message.StartsWith("TakeScreenshot error"));
+            Log.Clear();
+            Cam("world", CameraRenderType.Overlay, "world", 2f);
+            Frames.Run(3);
+            Assert.Empty(Log);
         }
     }
 }
