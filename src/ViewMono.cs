@@ -34,6 +34,9 @@ namespace Architecture
 
         private void Awake()
         {
+            // A view may start in either state, so no request is in flight yet.
+            _targetState = CurrentState;
+
             if (ExecuteStateOnAwake)
             {
                 if (IsOpened())
@@ -130,7 +133,7 @@ namespace Architecture
         /// </summary>
         public async UniTask OpenAsync(CancellationToken cancellationToken = default)
         {
-            await SwitchStateToCoreAsync(ViewState.OPENED);
+            await SwitchStateToCoreAsync(ViewState.OPENED).AttachExternalCancellation(cancellationToken);
         }
 
         /// <summary>
@@ -138,7 +141,7 @@ namespace Architecture
         /// </summary>
         public async UniTask CloseAsync(CancellationToken cancellationToken = default)
         {
-            await SwitchStateToCoreAsync(ViewState.CLOSED);
+            await SwitchStateToCoreAsync(ViewState.CLOSED).AttachExternalCancellation(cancellationToken);
         }
 
         private async UniTask SwitchStateToCoreAsync(ViewState newTargetState, bool instant = false)

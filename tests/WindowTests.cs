@@ -260,6 +260,19 @@ namespace Architecture.Tests
         }
 
         [Fact]
+        public void AViewSetOpenClosesOnItsFirstRequest()
+        {
+            var view = View();
+            view.CurrentState = ViewState.OPENED;
+            _root.SetActive(true);
+
+            var closing = view.CloseAsync();
+            Frames.Step();
+            Assert.Equal(Succeeded, closing.Status);
+            Assert.Equal(ViewState.CLOSED, view.CurrentState);
+        }
+
+        [Fact]
         public void CompoundPlayersRestartTweenOrPlayAnimatorStateAndStopAnInterruptedTween()
         {
             var view = View();
