@@ -68,12 +68,19 @@ namespace Architecture
             _tweenTargetPosition = Relative ? _tweenStartingPosition + targetPosition : targetPosition;
 
             // AutoKill is off so IsComplete stays readable after finishing; SetLink kills it with
-            // the target.
+            // the target, and the wait's end kills it otherwise.
             _tweener = traformTarget.DOLocalMove(_tweenTargetPosition, duration).SetLink(traformTarget.gameObject).SetAutoKill(false);
 
             // Ends on completion, external cancel, or this object's destruction.
-            await UniTask.WaitUntil(() => TaskEx.IsNullOrCanceled(this.GetCancellationTokenOnDestroy()) || _tweener == null || _tweener.IsComplete()).AttachExternalCancellation(token);
-            _tweener = null;
+            try
+            {
+                await UniTask.WaitUntil(() => TaskEx.IsNullOrCanceled(this.GetCancellationTokenOnDestroy()) || _tweener == null || _tweener.IsComplete()).AttachExternalCancellation(token);
+            }
+            finally
+            {
+                _tweener?.Kill();
+                _tweener = null;
+            }
         }
 
         private void OnDestroy()
@@ -92,8 +99,9 @@ namespace Architecture
 
         public override void StopAnimation(bool complete)
         {
-            // Kill(false) leaves the target where it stopped, which the next play starts from.
-            _tweener?.Kill(false);
+            // Kill(true) takes the target to its end; Kill(false) leaves it where it stopped, which
+            // the next play starts from.
+            _tweener?.Kill(complete);
             _tweener = null;
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using DG.Tweening;
 using MessagePipe;
 using TMPro;
@@ -270,6 +271,23 @@ namespace Architecture.Tests
             Frames.Step();
             Assert.Equal(Succeeded, closing.Status);
             Assert.Equal(ViewState.CLOSED, view.CurrentState);
+        }
+
+        [Fact]
+        public void ATweenPlayerCancelledByItsTokenPlaysAgain()
+        {
+            var view = SlidingView();
+            var player = (DOTweenAnimationPlayerMono)view.CloseAnimationPlayerMono;
+            var cts = new CancellationTokenSource();
+            player.PlayAsync(cts.Token);
+            Frames.Run(10);
+            cts.Cancel();
+            Frames.Step();
+            float stoppedAt = Y;
+
+            var again = player.PlayAsync(default);
+            Assert.True(Frames.RunUntil(() => again.Status == Succeeded, 60));
+            Assert.Equal(stoppedAt - 100f, Y, 3);
         }
 
         [Fact]
