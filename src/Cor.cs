@@ -30,6 +30,7 @@ namespace Architecture
         public Action OnStop;
 
         private MonoBehaviour _coroutineOwner;
+        private bool _passed;
 
         private CoroutinesDelegator CorDelegator
         {
@@ -71,8 +72,12 @@ namespace Architecture
             // Restarting first stops any earlier run, which invokes OnStop if a coroutine handle
             // is held.
             Stop();
+            _passed = false;
             
             Coroutine = CoroutineOwner.StartCoroutine(CoroutinePhase());
+            // A predicate already true ends the coroutine inside StartCoroutine, before the handle
+            // was held, so its stop is made here.
+            if (_passed) Stop();
         }
 
         private IEnumerator CoroutinePhase()
@@ -89,6 +94,7 @@ namespace Architecture
             
             OnValidatePassed?.Invoke();
 
+            _passed = true;
             Stop();
         }
 

@@ -149,6 +149,11 @@ namespace Architecture.Tests
 
             Assert.True(Frames.RunUntil(() => passed == 1, 10));
             Assert.Equal((3, 1, false), (ticks, stopped, cor.IsWorking));
+
+            var ready = new Cor { ValidateMethod = () => true, OnValidatePassed = () => passed++, OnStop = () => stopped++ };
+            ready.Start();
+            Frames.Run(2);
+            Assert.Equal((2, 2, false), (passed, stopped, ready.IsWorking));
         }
 
         [Fact]
