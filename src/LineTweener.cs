@@ -1,7 +1,7 @@
 /*
  * After a fixed 150 ms pause, moves the transform in a straight line at constant speed toward a
  * target, in world or local space depending on worldPosition. OnTweenFinished is raised when the
- * target is reached. A single token source, created in Start and cancelled in OnDisable, ends any
+ * target is reached. A token source, created on each enable and cancelled in OnDisable, ends any
  * tween that is running.
  */
 using System;
@@ -30,18 +30,19 @@ namespace Architecture
 
         CancellationTokenSource _cancellationTokenSource;
 
-        void Start()
+        void OnEnable()
         {
             _cancellationTokenSource = new CancellationTokenSource();
         }
         private void OnDisable()
         {
-            // The source is created only in Start, so once it is cancelled here, every later tween
-            // returns on its first check.
+            // OnEnable makes a new source, so tweens asked for after re-enabling run again.
             _cancellationTokenSource?.Cancel();
         }
         public async Task TweenToAsync(Vector3 targetPosition)
         {
+            // Taken now, so a tween cancelled by a disable stays cancelled after re-enabling.
+            var token = _cancellationTokenSource.Token;
             await Task.Delay(150);
 
             target = targetPosition;
@@ -50,7 +51,7 @@ namespace Architecture
             // loop exits.
             while (target != (worldPosition ? transform.position : transform.localPosition))
             {
-                if(_cancellationTokenSource.Token.IsCancellationRequested)
+                if(token.IsCancellationRequested)
                     return;
                 
                 if (worldPosition)

@@ -86,6 +86,11 @@ namespace Architecture.Tests
             controller.RemovePositionModifier(new Vector3(0, 1, 0));
             Assert.True(Frames.RunUntil(() => changed.Count == 3, 1000));
             Assert.True(go.transform.localPosition == new Vector3(2, 0, 0) && changed[2] == new Vector3(2, 0, 0));
+            go.SetActive(false);
+            go.SetActive(true);
+            controller.MoveToPosition(new Vector3(0, 2, 0));
+            Assert.True(Frames.RunUntil(() => changed.Count == 4, 1000));
+            Assert.True(go.transform.localPosition == new Vector3(0, 2, 0));
 
             controller.AddPositionModifier(new Vector3(0, 0, 1));
             controller.SetPosition(new Vector3(5, 0, 0));
