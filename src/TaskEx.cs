@@ -52,9 +52,9 @@ namespace Architecture
         {
             tokenSource?.Cancel();
             tokenSource = new CancellationTokenSource();
-            // The new source assigned through the ref is not part of the linked source that is
-            // returned.
-            return LinkWith(list);
+            // The new source assigned through the ref is linked too, so cancelling it cancels the
+            // returned source.
+            return tokenSource.LinkWithEx(list);
         }
 
 

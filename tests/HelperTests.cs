@@ -54,6 +54,10 @@ namespace Architecture.Tests
             Assert.True(old.IsCancellationRequested && fresh.IsCancellationRequested && !linked.IsNullOrCanceled());
             outer.Cancel();
             Assert.True(linked.IsNullOrCanceled());
+            var own = new CancellationTokenSource();
+            var joined = TaskEx.RefreshAndLinkWith(ref own, new[] { new CancellationTokenSource().Token });
+            own.Cancel();
+            Assert.True(joined.IsCancellationRequested);
 
             var owner = new GameObject("Owner").AddComponent<L>();
             var mono = owner.LinkMonoTokenWithEx(default(CancellationToken));
