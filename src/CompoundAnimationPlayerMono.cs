@@ -63,8 +63,8 @@ namespace Architecture
         {
             if (IsAnimatorType())
             {
-                // StopPlayback does not jump to the final pose in Animator mode.
-                Animator.StopPlayback();
+                // Plays the state from its end, so the final pose shows at once.
+                Animator.Play(AnimationHashTrigger, -1, 1f);
             }
 
             else if (IsDoTweenType())

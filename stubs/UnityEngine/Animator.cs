@@ -8,9 +8,7 @@ namespace UnityEngine
 
         public void Play(string stateName) => playedState = stateName;
 
-        /// <summary>Ends recorder playback mode, which the stand-in has none of: the state stays as it is.</summary>
-        public void StopPlayback()
-        {
-        }
+        /// <summary>Plays the state from the given normalized time (1 is its end); nothing is sampled.</summary>
+        public void Play(string stateName, int layer, float normalizedTime) => playedState = stateName;
     }
 }
