@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using DG.Tweening;
 using MessagePipe;
 using TMPro;
@@ -257,6 +258,36 @@ namespace Architecture.Tests
             Assert.True(still.IsOpened() && _panel.activeSelf && _blocker.activeSelf);
             still.CloseInstantly();
             Assert.True(still.CurrentState == ViewState.CLOSED && _panel.activeSelf && !_blocker.activeSelf);
+        }
+
+        [Fact]
+        public void AViewSetOpenClosesOnItsFirstRequest()
+        {
+            var view = View();
+            view.CurrentState = ViewState.OPENED;
+            _root.SetActive(true);
+
+            var closing = view.CloseAsync();
+            Frames.Step();
+            Assert.Equal(Succeeded, closing.Status);
+            Assert.Equal(ViewState.CLOSED, view.CurrentState);
+        }
+
+        [Fact]
+        public void ATweenPlayerCancelledByItsTokenPlaysAgain()
+        {
+            var view = SlidingView();
+            var player = (DOTweenAnimationPlayerMono)view.CloseAnimationPlayerMono;
+            var cts = new CancellationTokenSource();
+            player.PlayAsync(cts.Token);
+            Frames.Run(10);
+            cts.Cancel();
+            Frames.Step();
+            float stoppedAt = Y;
+
+            var again = player.PlayAsync(default);
+            Assert.True(Frames.RunUntil(() => again.Status == Succeeded, 60));
+            Assert.Equal(stoppedAt - 100f, Y, 3);
         }
 
         [Fact]
