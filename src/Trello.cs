@@ -135,9 +135,9 @@ namespace Architecture
             UnityWebRequest request = UnityWebRequest.Get(BuildUrl(boardsRequest));
             yield return request.SendWebRequest();
             // Takes the first id value after the name that matches BoardNameToUse in the raw JSON
-            // text; with no match, Groups[1].Value is empty rather than null.
+            // text; with no match the id is set to null, so the next initialization asks again.
             Match match = Regex.Match(request.downloadHandler.text, ".name.:." + BoardNameToUse + "..*?(?:.id.:.(.*?(?=\")))");
-            AssignCurrentBoardID(match.Groups[1].Value);
+            AssignCurrentBoardID(match.Success ? match.Groups[1].Value : null);
             Debug.Log("currentboardId" + match.Groups[1].Value);
 
             onComplete?.Invoke();
@@ -175,9 +175,10 @@ namespace Architecture
                 UnityWebRequest.PostWwwForm(BuildUrl(CreateAListOnBoardRequest) + "&name=" + listName, postData);
             yield return request.SendWebRequest();
 
-            // The first id in the response is stored as the current list's id.
+            // The first id in the response is stored as the current list's id; a failed create
+            // leaves it null, so cards wait for the list.
             Match match = Regex.Match(request.downloadHandler.text, ".id.:\\s*.(.*?(?=.,))");
-            AssignCurrentListOnBoard(match.Groups[1].Value);
+            AssignCurrentListOnBoard(match.Success ? match.Groups[1].Value : null);
         }
 
 

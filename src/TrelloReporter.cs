@@ -63,7 +63,7 @@ namespace Architecture
         {
             
             // Every report restarts initialization, which checks the list again even though the
-            // board id is cached after the first run.
+            // board id is cached once found.
             trello.StartInitiating(this);
             // Waits frame by frame on IsInitiating, which clears only when DoneInit runs.
             while (trello.IsInitiating)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TMPro;
 using TrelloStandIn;
 using UnityEngine;
@@ -68,6 +69,27 @@ namespace Architecture.Tests
             Assert.True(Frames.RunUntil(() => window.resultText.text == "Thank you for your feedback"));
             Assert.Equal(new[] { "To Do", "Feedback" }, _server.Lists(Board));
             Assert.Equal(new[] { ("", "Menu freezes at 50% & #2"), ("", "Second") }, _server.Cards(Board, "Feedback"));
+        }
+
+        [Fact]
+        public void FeedbackSentBeforeTheBoardIsFoundWaitsAndGoesWithTheNextReport()
+        {
+            _server.AddList(Board, "To Do");
+            using var boardless = new TrelloServer("key1", "token1");
+            Environment.SetEnvironmentVariable("UNITY_STUB_HOST_MAP", boardless.HostMap);
+            var (_, window) = Build();
+
+            window.feedbackInputField.text = "First";
+            window.sendButton.onClick.Invoke();
+            Assert.False(Frames.RunUntil(() => window.resultText.text != "", 300));
+
+            Environment.SetEnvironmentVariable("UNITY_STUB_HOST_MAP", _server.HostMap);
+            window.feedbackInputField.text = "Second";
+            window.sendButton.onClick.Invoke();
+            Assert.True(Frames.RunUntil(() => _server.Cards(Board, "Feedback").Length == 2));
+            Assert.Equal(new[] { ("", "First"), ("", "Second") }, _server.Cards(Board, "Feedback").OrderBy(c => c.desc));
+            Assert.Equal(new[] { "To Do", "Feedback" }, _server.Lists(Board));
+            Assert.True(Frames.RunUntil(() => window.resultText.text == "Thank you for your feedback"));
         }
 
         [Fact]
