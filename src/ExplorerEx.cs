@@ -1,8 +1,9 @@
 /*
- * Opens a path in the system file browser: Windows and Linux platforms go through explorer.exe,
- * macOS through the open command, and other platforms do nothing. An existing folder is opened to
- * show its contents, and anything else is shown selected in its parent folder. A Win32Exception
- * from starting the process is caught and ignored.
+ * Opens a path in the system file browser: Windows platforms go through explorer.exe, Linux
+ * through xdg-open, macOS through the open command, and other platforms do nothing. An existing
+ * folder is opened to show its contents, and anything else is shown selected in its parent folder
+ * (xdg-open cannot select, so it opens that parent folder). A Win32Exception from starting the
+ * process is caught and ignored.
  */
 using System.IO;
 using UnityEngine;
@@ -17,9 +18,11 @@ namespace Architecture
             {
                 case RuntimePlatform.WindowsPlayer:
                 case RuntimePlatform.WindowsEditor:
+                    OpenInWinFileBrowser(path);
+                    return;
                 case RuntimePlatform.LinuxPlayer:
                 case RuntimePlatform.LinuxEditor:
-                    OpenInWinFileBrowser(path);
+                    OpenInLinuxFileBrowser(path);
                     return;
             }
 
@@ -65,6 +68,26 @@ namespace Architecture
                 // tried to open mac finder in windows
                 // just silently skip error
                 // we currently have no platform define for the current OS we are in, so we resort to this
+                e.HelpLink = ""; // do anything with this variable to silence warning about not using it
+            }
+        }
+
+        public static void OpenInLinuxFileBrowser(string path)
+        {
+            // xdg-open shows a folder in the desktop's file browser but selects nothing, so a file
+            // opens its parent folder; the path goes as one argument, so spaces need no quotes.
+            string folder = Directory.Exists(path) ? path : Path.GetDirectoryName(Path.GetFullPath(path));
+            var startInfo = new System.Diagnostics.ProcessStartInfo("xdg-open");
+            startInfo.ArgumentList.Add(folder);
+
+            try
+            {
+                System.Diagnostics.Process.Start(startInfo);
+            }
+            catch (System.ComponentModel.Win32Exception e)
+            {
+                // no xdg-open on this system
+                // just silently skip error
                 e.HelpLink = ""; // do anything with this variable to silence warning about not using it
             }
         }

@@ -93,12 +93,19 @@ namespace Architecture.Tests
             try
             {
                 Directory.CreateDirectory("Saves");
-                foreach (var (asked, seen) in new[] { ("Saves", "/root,Saves"), ("Saves/a.sav", "/select,Saves\\a.sav") })
+                foreach (var (platform, log, asked, seen) in new[]
                 {
-                    File.Delete("explorer.log");
+                    (RuntimePlatform.WindowsPlayer, "explorer.log", "Saves", "/root,Saves"),
+                    (RuntimePlatform.WindowsPlayer, "explorer.log", "Saves/a.sav", "/select,Saves\\a.sav"),
+                    (RuntimePlatform.LinuxPlayer, "xdg-open.log", "Saves", "Saves"),
+                    (RuntimePlatform.LinuxEditor, "xdg-open.log", "Saves/a.sav", Path.GetFullPath("Saves")),
+                })
+                {
+                    Application.platform = platform;
+                    File.Delete(log);
                     ExplorerEx.OpenInExplorer(asked);
-                    Assert.True(Frames.RunUntil(() => File.Exists("explorer.log")));
-                    Assert.Equal(seen + "\n", File.ReadAllText("explorer.log"));
+                    Assert.True(Frames.RunUntil(() => File.Exists(log)));
+                    Assert.Equal(seen + "\n", File.ReadAllText(log));
                 }
             }
             finally
