@@ -132,7 +132,7 @@ namespace Architecture
 
         public IEnumerator GetCurrentBoard(Action onComplete = null)
         {
-            UnityWebRequest request = UnityWebRequest.Get(BuildUrl(boardsRequest));
+            using UnityWebRequest request = UnityWebRequest.Get(BuildUrl(boardsRequest));
             yield return request.SendWebRequest();
             // Takes the first id value after the name that matches BoardNameToUse in the raw JSON
             // text; with no match the id is set to null, so the next initialization asks again.
@@ -145,7 +145,7 @@ namespace Architecture
 
         public IEnumerator CheckIfListExistsOnBoardAndCreateIfDoesnt(Action onComplete = null)
         {
-            UnityWebRequest request = UnityWebRequest.Get(BuildUrl(SingleBoardRequest + "/lists"));
+            using UnityWebRequest request = UnityWebRequest.Get(BuildUrl(SingleBoardRequest + "/lists"));
             yield return request.SendWebRequest();
             MatchCollection match =
                 Regex.Matches(request.downloadHandler.text, ".id.:.([^\"]*?(?=.,.name.:." + ListName + ".))");
@@ -171,7 +171,7 @@ namespace Architecture
         public IEnumerator CreateListOnBoard(string listName)
         {
             string postData = null;
-            UnityWebRequest request =
+            using UnityWebRequest request =
                 UnityWebRequest.PostWwwForm(BuildUrl(CreateAListOnBoardRequest) + "&name=" + listName, postData);
             yield return request.SendWebRequest();
 
@@ -198,7 +198,7 @@ namespace Architecture
             string cardDesc = Uri.EscapeDataString(card.desc ?? "");
             // The logged URL has no key or token, because BuildUrl is not applied to it.
             L.og(CreateCardOnListRequest + "?idList=" + currentListId + "&name=" + cardName + "&desc=" + cardDesc);
-            UnityWebRequest request =
+            using UnityWebRequest request =
                 UnityWebRequest.PostWwwForm(
                     BuildUrl(CreateCardOnListRequest) + "&idList=" + currentListId + "&name=" + cardName + "&desc=" + cardDesc,
                     postData);
