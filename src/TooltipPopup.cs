@@ -171,9 +171,11 @@ namespace Architecture
         private RaycastHit[] RaycastWithPhysics()
         {
             var screenPointToRay = Camera.main.ScreenPointToRay(Mouse.current.position.ReadValue());
-            // The array caps hits at MaxRayResult, and results are in no guaranteed order.
+            // The array caps hits at MaxRayResult; results come in no guaranteed order, so they are
+            // sorted nearest first.
             RaycastHit[] hits = new RaycastHit[MaxRayResult];
-                Physics.RaycastNonAlloc(screenPointToRay, hits, maxDistance: RayDistance, layerMask: LayerMask, queryTriggerInteraction: TriggerInteraction);
+            int count = Physics.RaycastNonAlloc(screenPointToRay, hits, maxDistance: RayDistance, layerMask: LayerMask, queryTriggerInteraction: TriggerInteraction);
+            System.Array.Sort(hits, 0, count, System.Collections.Generic.Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance)));
             return hits;
         }
 
@@ -314,7 +316,8 @@ namespace Architecture
         private void DestroyChildrenWithoutIgnoredLayout()
         {
             // Iterates backwards so indices stay valid; children whose LayoutElement ignores
-            // layout are kept as fixed decoration.
+            // layout are kept as fixed decoration. Destroy waits for the frame's end, so removed
+            // children are deactivated first to leave the immediate layout rebuild.
             for (int i = contentPanel.transform.childCount - 1; i >= 0; i--)
             {
                 var l = contentPanel.transform.GetChild(i).GetComponent<LayoutElement>();
@@ -322,11 +325,13 @@ namespace Architecture
                 {
                     if (!l.ignoreLayout)
                     {
+                        contentPanel.transform.GetChild(i).gameObject.SetActive(false);
                         Object.Destroy(contentPanel.transform.GetChild(i).gameObject);    
                     }    
                 }
                 else
                 {
+                    contentPanel.transform.GetChild(i).gameObject.SetActive(false);
                     Object.Destroy(contentPanel.transform.GetChild(i).gameObject);
                 }
             }
