@@ -132,12 +132,12 @@ namespace Architecture
 
         public IEnumerator GetCurrentBoard(Action onComplete = null)
         {
-            UnityWebRequest request = UnityWebRequest.Get(BuildUrl(boardsRequest));
+            using UnityWebRequest request = UnityWebRequest.Get(BuildUrl(boardsRequest));
             yield return request.SendWebRequest();
             // Takes the first id value after the name that matches BoardNameToUse in the raw JSON
-            // text; with no match, Groups[1].Value is empty rather than null.
+            // text; with no match the id is set to null, so the next initialization asks again.
             Match match = Regex.Match(request.downloadHandler.text, ".name.:." + BoardNameToUse + "..*?(?:.id.:.(.*?(?=\")))");
-            AssignCurrentBoardID(match.Groups[1].Value);
+            AssignCurrentBoardID(match.Success ? match.Groups[1].Value : null);
             Debug.Log("currentboardId" + match.Groups[1].Value);
 
             onComplete?.Invoke();
@@ -145,7 +145,7 @@ namespace Architecture
 
         public IEnumerator CheckIfListExistsOnBoardAndCreateIfDoesnt(Action onComplete = null)
         {
-            UnityWebRequest request = UnityWebRequest.Get(BuildUrl(SingleBoardRequest + "/lists"));
+            using UnityWebRequest request = UnityWebRequest.Get(BuildUrl(SingleBoardRequest + "/lists"));
             yield return request.SendWebRequest();
             MatchCollection match =
                 Regex.Matches(request.downloadHandler.text, ".id.:.([^\"]*?(?=.,.name.:." + ListName + ".))");
@@ -171,13 +171,14 @@ namespace Architecture
         public IEnumerator CreateListOnBoard(string listName)
         {
             string postData = null;
-            UnityWebRequest request =
+            using UnityWebRequest request =
                 UnityWebRequest.PostWwwForm(BuildUrl(CreateAListOnBoardRequest) + "&name=" + listName, postData);
             yield return request.SendWebRequest();
 
-            // The first id in the response is stored as the current list's id.
+            // The first id in the response is stored as the current list's id; a failed create
+            // leaves it null, so cards wait for the list.
             Match match = Regex.Match(request.downloadHandler.text, ".id.:\\s*.(.*?(?=.,))");
-            AssignCurrentListOnBoard(match.Groups[1].Value);
+            AssignCurrentListOnBoard(match.Success ? match.Groups[1].Value : null);
         }
 
 
@@ -197,7 +198,7 @@ namespace Architecture
             string cardDesc = Uri.EscapeDataString(card.desc ?? "");
             // The logged URL has no key or token, because BuildUrl is not applied to it.
             L.og(CreateCardOnListRequest + "?idList=" + currentListId + "&name=" + cardName + "&desc=" + cardDesc);
-            UnityWebRequest request =
+            using UnityWebRequest request =
                 UnityWebRequest.PostWwwForm(
                     BuildUrl(CreateCardOnListRequest) + "&idList=" + currentListId + "&name=" + cardName + "&desc=" + cardDesc,
                     postData);
