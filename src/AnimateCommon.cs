@@ -48,10 +48,10 @@ namespace Architecture
             }
         }
 
-        private void StartAnimation(PredefinedAnimationAnimateCommon predefinedPredefinedAnimation)
+        private void StartAnimation(PredefinedAnimationAnimateCommon predefinedAnimation)
         {
-            predefinedPredefinedAnimation.Stop();
-            predefinedPredefinedAnimation.Start();
+            predefinedAnimation.Stop();
+            predefinedAnimation.Start();
         }
 
         public Action DestroyInit { get; set; }

@@ -26,7 +26,7 @@ namespace Architecture
         /// <summary>
         /// Animation can be stopped or completed. Play animation when u calling play async.
         /// </summary>
-        /// <param name="complete">When true, animation will apply to end state. (not reseting to base state when animated object is DTween)</param>
+        /// <param name="complete">When true, animation will apply to end state. (not reseting to base state when animated object is DOTween)</param>
         public abstract void StopAnimation(bool complete);
 
         /// <summary>

@@ -136,8 +136,8 @@ namespace Architecture
         public void PlayBGM(string soundNameOrId, bool loop = true, int transitionMs = 0,
             List<Action> onPrevBgmSilenced = null, List<Action> onNewBgmTransitionComplete = null)
         {
-            var ble = GetAudioLibraryEntry(soundNameOrId);
-            PlayBGM(ble, loop, transitionMs, onPrevBgmSilenced, onNewBgmTransitionComplete);
+            var ale = GetAudioLibraryEntry(soundNameOrId);
+            PlayBGM(ale, loop, transitionMs, onPrevBgmSilenced, onNewBgmTransitionComplete);
         }
 
         public void PlayBGM(AudioLibraryEntry soundPresetData, bool loop = true, int transitionMs = 0,

@@ -141,15 +141,15 @@ namespace Architecture
             {
                 // Duplicate names get a counter suffix so none is dropped. For three entries named
                 // "Rock", the keys are "Rock", "Rock0" and "Rock1".
-                var c = 0;
-                var index = entry.Name;
-                while (entriesRuntimeDictionary.TryGetValue(index, out var _))
+                var suffix = 0;
+                var key = entry.Name;
+                while (entriesRuntimeDictionary.TryGetValue(key, out var _))
                 {
-                    index = entry.Name + c;
-                    c++;
+                    key = entry.Name + suffix;
+                    suffix++;
                 }
 
-                entriesRuntimeDictionary.Add(index, entry);
+                entriesRuntimeDictionary.Add(key, entry);
             }
         }
 

@@ -97,14 +97,14 @@ namespace Architecture
                 .Add(camController.GetCamera());
             // The stack is rebuilt sorted ascending by local z, so a camera at z=1 renders before,
             // and beneath, one at z=5, whatever order they were added in.
-            var orderedLayerers = baseCamControllerCurrent.GetCamera().GetUniversalAdditionalCameraData().cameraStack
+            var orderedStack = baseCamControllerCurrent.GetCamera().GetUniversalAdditionalCameraData().cameraStack
                 .ToList().OrderBy(e => e.transform.localPosition.z);
 
             // ToList copies the stack before ordering, so the deferred OrderBy still has its items
             // after Clear empties the original list.
             baseCamControllerCurrent.GetCamera().GetUniversalAdditionalCameraData().cameraStack.Clear();
             baseCamControllerCurrent.GetCamera().GetUniversalAdditionalCameraData().cameraStack
-                .AddRange(orderedLayerers);
+                .AddRange(orderedStack);
             StackCameraAdded?.Invoke(baseCamControllerCurrent, camController);
         }
 

@@ -94,9 +94,9 @@ using Zenject;
               }
           }
 
-          private void OnBaseCameraControllerChanged(CamController obj)
+          private void OnBaseCameraControllerChanged(CamController camController)
           {
-              canvas.worldCamera = obj.GetCamera();
+              canvas.worldCamera = camController.GetCamera();
           }
 
           /// <summary>

@@ -51,12 +51,12 @@ namespace Architecture
             // Changes under 0.01 are ignored, so no events fire for them.
             if (Math.Abs((value - CurrentVal.Value)) < 0.01) { return; }
             // Direction is captured before the write so only the matching threshold event fires.
-            var compareRes = value > CurrentVal.Value;
+            var isIncrease = value > CurrentVal.Value;
             CurrentVal.SetValue(value);
             ValueChanged?.Invoke();
 
-            if (compareRes is false && IsZero()) { ValueExtinguished?.Invoke(); return; }
-            if (compareRes is true && IsFull()) { ValueMaximized?.Invoke(); }
+            if (isIncrease is false && IsZero()) { ValueExtinguished?.Invoke(); return; }
+            if (isIncrease is true && IsFull()) { ValueMaximized?.Invoke(); }
         }
 
         public float GetHpValue() { return CurrentVal.GetModifiedValue(); }

@@ -95,10 +95,10 @@ namespace Architecture
         
             // A local copy is kept so that, after awaiting, _cts is cleared only if no newer cycle
             // has replaced it.
-            CancellationTokenSource lcts = _cts = _cts.RefreshAndLinkWithEx(this.GetCancellationTokenOnDestroy(), token);
-            await TransitionAlpha(alphaTargetNormalized, lcts.Token);
+            CancellationTokenSource cycleCts = _cts = _cts.RefreshAndLinkWithEx(this.GetCancellationTokenOnDestroy(), token);
+            await TransitionAlpha(alphaTargetNormalized, cycleCts.Token);
         
-            if(_cts == lcts)
+            if(_cts == cycleCts)
                 _cts = null;
         
             if (this.IsNull())
@@ -106,7 +106,7 @@ namespace Architecture
                 return;
             }
             
-            if(!gameObject.activeSelf || this.GetCancellationTokenOnDestroy().IsNullOrCanceled() || lcts.IsCancellationRequested)
+            if(!gameObject.activeSelf || this.GetCancellationTokenOnDestroy().IsNullOrCanceled() || cycleCts.IsCancellationRequested)
                 return;
 
             // The next cycle is started with Forget, so a caller awaiting ShowAndStart resumes

@@ -40,9 +40,9 @@ namespace Architecture
         {
             // Matching uses is, so asking for a base type or an interface returns the first
             // instance of any subtype; with no match, default is returned.
-            var obj = scenePayload.Where(e => e is TReturnType).Cast<TReturnType>().FirstOrDefault();
-            scenePayload.Remove(obj);
-            return obj;
+            var payload = scenePayload.Where(e => e is TReturnType).Cast<TReturnType>().FirstOrDefault();
+            scenePayload.Remove(payload);
+            return payload;
         }
 
         public TReturnType GetPayload<TReturnType>()

@@ -56,11 +56,11 @@ namespace Architecture
                 {
                     bool isFound = false;
 
-                    foreach (var p in _allPossibleHtmlTags)
+                    foreach (var htmlTag in _allPossibleHtmlTags)
                     {
-                        if (p.IsTextStartsOpeningTag(remainingString))
+                        if (htmlTag.IsTextStartsOpeningTag(remainingString))
                         {
-                            var openingTag = p.GetFullOpeningTagFromText(remainingString);
+                            var openingTag = htmlTag.GetFullOpeningTagFromText(remainingString);
 
                             // A head match whose regex finds nothing is skipped so the next tag
                             // kind can try.
@@ -76,18 +76,18 @@ namespace Architecture
                                                                         remainingString.Length - openingTag.Length);
                             var trimmedTagText = openingTag.Trim()
                                                            .Replace(" ", "");
-                            activeTags.Add(new OpenedHTMLTag(p, trimmedTagText));
+                            activeTags.Add(new OpenedHTMLTag(htmlTag, trimmedTagText));
                             isFoundInTags = true;
                             isFound       = true;
                             break;
                         }
 
-                        if (!p.IsTextStartsClosingTag(remainingString))
+                        if (!htmlTag.IsTextStartsClosingTag(remainingString))
                         {
                             continue;
                         }
 
-                        var closingTag = p.GetFullClosingTagFromText(remainingString);
+                        var closingTag = htmlTag.GetFullClosingTagFromText(remainingString);
 
                         if (string.IsNullOrEmpty(closingTag))
                         {
@@ -96,7 +96,7 @@ namespace Architecture
 
                         // Closes the latest opened tag of the same kind; a closing tag with
                         // nothing open is dropped silently.
-                        var openedTag = activeTags.LastOrDefault(e => e.Tag.GetType() == p.GetType());
+                        var openedTag = activeTags.LastOrDefault(e => e.Tag.GetType() == htmlTag.GetType());
 
                         if (openedTag != null)
                         {

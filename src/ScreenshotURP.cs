@@ -44,18 +44,18 @@ namespace Architecture
             // the read-back buffer.
             RenderPipelineManager.endCameraRendering += EndCameraRendering;
 
-            void EndCameraRendering(ScriptableRenderContext arg1, Camera arg2)
+            void EndCameraRendering(ScriptableRenderContext context, Camera camera)
             {
                 // Skips base cameras so the read includes at least one overlay pass; a camera
                 // without URP additional data renders as a base and is skipped too.
-                if (arg2.GetComponent<UniversalAdditionalCameraData>()?.renderType != CameraRenderType.Overlay)
+                if (camera.GetComponent<UniversalAdditionalCameraData>()?.renderType != CameraRenderType.Overlay)
                 {
                     return;
                 }
                 
                 // With UI turned off, a UI-layer overlay camera must not be the one that triggers
                 // the capture.
-                if (turnOffUI && arg2.gameObject.layer == LayerMask.NameToLayer("UI"))
+                if (turnOffUI && camera.gameObject.layer == LayerMask.NameToLayer("UI"))
                 {
                     return;
                 }

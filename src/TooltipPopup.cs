@@ -210,9 +210,9 @@ namespace Architecture
 
         private void OnTooltipAbleHit(ITooltipable tooltipAble)
         {
-            var tooltipDataData = tooltipAble.GetTooltip();
+            var tooltipDataContainer = tooltipAble.GetTooltip();
             
-            SetInfo(tooltipDataData);
+            SetInfo(tooltipDataContainer);
             Show();
 
         }
@@ -262,10 +262,10 @@ namespace Architecture
             popupObject.transform.position = position;
         }
 
-        private void SetInfo(TooltipDataContainer tooltipDataData)
+        private void SetInfo(TooltipDataContainer tooltipDataContainer)
         {
             DestroyChildrenWithoutIgnoredLayout();
-            foreach (var tooltipData in tooltipDataData.TooltipDataItems)
+            foreach (var tooltipData in tooltipDataContainer.TooltipDataItems)
             {
                 // Exact type checks, so subclasses of these entries are not drawn.
                 if (tooltipData.GetType() == typeof(StringTooltipItemDataItem))
@@ -320,10 +320,10 @@ namespace Architecture
             // children are deactivated first to leave the immediate layout rebuild.
             for (int i = contentPanel.transform.childCount - 1; i >= 0; i--)
             {
-                var l = contentPanel.transform.GetChild(i).GetComponent<LayoutElement>();
-                if (l != null)
+                var layoutElement = contentPanel.transform.GetChild(i).GetComponent<LayoutElement>();
+                if (layoutElement != null)
                 {
-                    if (!l.ignoreLayout)
+                    if (!layoutElement.ignoreLayout)
                     {
                         contentPanel.transform.GetChild(i).gameObject.SetActive(false);
                         Object.Destroy(contentPanel.transform.GetChild(i).gameObject);    

@@ -56,9 +56,9 @@ namespace Architecture
         /// Toggles a window instance that is already on a layer, or pushes it when no layer holds
         /// it.
         /// </summary>
-        private void HandleSwitchWindowSignal(SwitchWindowSignal pushWindowSignal)
+        private void HandleSwitchWindowSignal(SwitchWindowSignal switchWindowSignal)
         {
-            var instatiatedInstance = pushWindowSignal.instatiatedInstance;
+            var instatiatedInstance = switchWindowSignal.instatiatedInstance;
             // With a null instance this finds no layer and falls through to a push by type.
             if (TryGetLayerWithInstance(instatiatedInstance, out var windowsLayer))
             {
@@ -81,8 +81,8 @@ namespace Architecture
             else
             {
                 PushWindow(
-                    pushWindowSignal.typeOfWindowToPush, !pushWindowSignal.dismissibleWindow,
-                    pushWindowSignal.WindowAgressionEntry, instatiatedInstance);
+                    switchWindowSignal.typeOfWindowToPush, !switchWindowSignal.dismissibleWindow,
+                    switchWindowSignal.WindowAgressionEntry, instatiatedInstance);
             }
         }
 
@@ -215,8 +215,8 @@ namespace Architecture
 
         public void InstantiateWindowOfTypeOnNewLayer(Type type, bool dismissibleWindow)
         {
-            var mono = InstantiateWindowOfType(type);
-            PushWindowOnNewLayer(mono, dismissibleWindow);
+            var window = InstantiateWindowOfType(type);
+            PushWindowOnNewLayer(window, dismissibleWindow);
         }
 
         /// <summary>

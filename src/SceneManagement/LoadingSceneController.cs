@@ -50,11 +50,11 @@ namespace Architecture.SceneManagement
             }
         }
 
-        private void OnProgressChanged(float obj)
+        private void OnProgressChanged(float progress)
         {
             if (ProgressSlider != null)
             {
-                ProgressSlider.value = obj;
+                ProgressSlider.value = progress;
             }
         }
 

@@ -73,7 +73,7 @@ namespace Architecture.SceneManagement
         /// Used both as the loading scene's name and as a case-insensitive substring searched for
         /// in controller type names.
         /// </summary>
-        private const string LoadingSceneHash = "Loading";
+        private const string LoadingSceneName = "Loading";
 
         public void Initialize()
         {
@@ -196,9 +196,9 @@ namespace Architecture.SceneManagement
             // Declared outside the local function so the catch block knows which action was
             // running when the exception was thrown.
             LoadAction currentLoadAction = null;
-            return actionsDuringLoad.IsNullOrEmpty() ? new OKResult() : await Task();
+            return actionsDuringLoad.IsNullOrEmpty() ? new OKResult() : await RunActionsAsync();
 
-            async UniTask<Result.Result> Task()
+            async UniTask<Result.Result> RunActionsAsync()
             {
                 try
                 {
@@ -380,7 +380,7 @@ namespace Architecture.SceneManagement
                 var sceneController = GetSceneControllerBySceneFromHierarchy(current);
                 if (excludeLoading)
                 {
-                    if (!sceneController.GetType().Name.Contains(LoadingSceneHash, StringComparison.InvariantCultureIgnoreCase))
+                    if (!sceneController.GetType().Name.Contains(LoadingSceneName, StringComparison.InvariantCultureIgnoreCase))
                         active.Add(current, sceneController);
                 }
                 else
@@ -472,9 +472,9 @@ namespace Architecture.SceneManagement
         /// </summary>
         [CanBeNull]
         private LoadingSceneController GetLoadingSceneControllerFromHierarchy() =>
-            (LoadingSceneController)GetSceneControllerBySceneFromHierarchy(SceneManager.GetSceneByName(LoadingSceneHash));
+            (LoadingSceneController)GetSceneControllerBySceneFromHierarchy(SceneManager.GetSceneByName(LoadingSceneName));
 
-        private async UniTask<SceneInformation> LoadLoadingSceneAsync() => await LoadSceneAsync(LoadingSceneHash);
+        private async UniTask<SceneInformation> LoadLoadingSceneAsync() => await LoadSceneAsync(LoadingSceneName);
 
         /// <summary>
         /// Warns and returns when no loading controller is found. The entry is looked up while the
@@ -491,7 +491,7 @@ namespace Architecture.SceneManagement
             }
 
             SceneInformation loadingSceneInfo = GetSceneInformationFromActiveScenes(loadingScene.Value);
-            await SceneManager.UnloadSceneAsync(LoadingSceneHash);
+            await SceneManager.UnloadSceneAsync(LoadingSceneName);
             SceneUnloaded?.Invoke(loadingSceneInfo);
         }
 
@@ -512,6 +512,6 @@ namespace Architecture.SceneManagement
         /// True only when a scene named Loading is in the scene manager's list; otherwise
         /// GetSceneByName returns an invalid scene.
         /// </summary>
-        public bool IsLoadingScenePresent() => SceneManager.GetSceneByName(LoadingSceneHash).IsValid();
+        public bool IsLoadingScenePresent() => SceneManager.GetSceneByName(LoadingSceneName).IsValid();
     }
 }
