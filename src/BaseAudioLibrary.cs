@@ -60,8 +60,6 @@ namespace Architecture
             // Sorting by fresh GUIDs shuffles the list; the result is null when no mixer group
             // name matches.
             var randomMusicSoundPreset = entriesInitializedList
-                .Cast<AudioLibraryEntry>()
-                .Select(e => e)
                 .Where(e => e.MixerGroup.name.ToLowerInvariant().Contains(mixerName.ToLowerInvariant()))
                 .ToList()
                 .OrderBy(x => Guid.NewGuid())

@@ -224,8 +224,6 @@ namespace Architecture
 
         private void RemoveOrReassignWrongDataInDictionary()
         {
-            EntriesRuntimeDictionary.ToList().ForEach(ed => { });
-
             EntriesRuntimeDictionary
                 .Where(e => e.Value.HasNullProperties())
                 .ToList()

@@ -47,11 +47,6 @@ namespace Architecture
                 StartFidgit(this.GetCancellationTokenOnDestroy()).Forget();
         }
 
-        private void Update()
-        {
-            bool transitioning = Transitioning;
-        }
-
         private bool IsCloserToLowest()
         {
             float currentAlpha = _image.color.a;

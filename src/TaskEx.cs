@@ -106,9 +106,8 @@ namespace Architecture
 
         public static CancellationTokenSource LinkWith(IEnumerable<CancellationToken> tokens)
         {
-            // Always makes a new linked source that the caller must dispose. The Where(t => true)
-            // call does not filter anything out.
-            return CancellationTokenSource.CreateLinkedTokenSource(tokens.Where(t => true).ToArray());
+            // Always makes a new linked source that the caller must dispose.
+            return CancellationTokenSource.CreateLinkedTokenSource(tokens.ToArray());
         }
 
 

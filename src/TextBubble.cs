@@ -42,7 +42,7 @@ public class TextBubble : MonoBehaviour
     /// <summary>
     /// True only while a source exists and has not been cancelled.
     /// </summary>
-    private bool isBubbleAnimationRunning => _cancellationTokenSource != null && _cancellationTokenSource != null &&!_cancellationTokenSource.IsCancellationRequested;
+    private bool isBubbleAnimationRunning => _cancellationTokenSource != null && !_cancellationTokenSource.IsCancellationRequested;
     
     [SerializeField] 
     private float speedOfOpenAnimation;

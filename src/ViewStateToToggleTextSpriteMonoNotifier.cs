@@ -17,7 +17,6 @@ namespace Architecture {
         }
 
         private void Awake() {
-            _viewMono.GetComponent<ViewMono>();
             _toggleTextSpriteMonoUI = GetComponent<ToggleTextSpriteMonoUI>();
             // Subscribed in Awake and removed in OnDestroy, so _viewMono must be assigned in the
             // inspector before Awake.
