@@ -267,9 +267,9 @@ namespace Architecture
             OnTransVolumeComplete = null;
         }
 
-        internal void SetLoop(bool v)
+        internal void SetLoop(bool loop)
         {
-            audioSource.loop = v;
+            audioSource.loop = loop;
         }
 
         public bool IsLoop()

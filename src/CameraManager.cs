@@ -154,13 +154,13 @@ namespace Architecture
 
         public void RemoveStackCameraFromBase(CamController cam)
         {
-            var camController = GetBaseCamControllerCurrent();
+            var baseCamController = GetBaseCamControllerCurrent();
 
             // With no base camera there is no stack, so removal is a silent no-op.
-            if (camController is null)
+            if (baseCamController is null)
                 return;
 
-            var camera = camController.GetCamera();
+            var camera = baseCamController.GetCamera();
 
             if (camera is null)
                 return;
@@ -171,7 +171,7 @@ namespace Architecture
                 return;
 
             universalAdditionalCameraData.cameraStack.Remove(cam.GetCamera());
-            StackCameraRemoved?.Invoke(camController, cam);
+            StackCameraRemoved?.Invoke(baseCamController, cam);
         }
     }
 }

@@ -103,7 +103,7 @@ using Zenject;
           /// The event arguments are ignored. The camera is looked up again by tag, and if none is
           /// found the canvas keeps whatever camera it had.
           /// </summary>
-          private void OnStackCameraRemoved(CamController baseCamController, CamController newCamera)
+          private void OnStackCameraRemoved(CamController baseCamController, CamController removedCamera)
           {
               CamController currentBaseCamController = _cameraManager.GetBaseCamControllerCurrent();
               CamController stackCamController = _cameraManager.TryGetStackCameraOfControllerTag(AssignTagFromCameraController);

@@ -38,7 +38,7 @@ namespace Architecture.SceneManagement
                 }
                 else
                 {
-                    GlobalActionBlocker.ActionsFinished += OnAPCleared;
+                    GlobalActionBlocker.ActionsFinished += OnActionsFinished;
                 }
             }
 
@@ -53,7 +53,7 @@ namespace Architecture.SceneManagement
         private void OnDestroy()
         {
             // Unsubscribed here too, in case destruction comes before the blocker clears.
-            GlobalActionBlocker.ActionsFinished -= OnAPCleared;
+            GlobalActionBlocker.ActionsFinished -= OnActionsFinished;
             _sceneSystem.RemoveSceneControllerFromActive(this);
             BaseDestroy();
         }
@@ -63,10 +63,10 @@ namespace Architecture.SceneManagement
 
         }
 
-        private void OnAPCleared()
+        private void OnActionsFinished()
         {
             // One-shot: detaches before initializing.
-            GlobalActionBlocker.ActionsFinished -= OnAPCleared;
+            GlobalActionBlocker.ActionsFinished -= OnActionsFinished;
             if (startedInitialize == false)
             {
                 StartSelfInitialization();

@@ -28,7 +28,7 @@ namespace Architecture.SceneManagement
         /// Compared by exact type in UnloadAllExceptScenesAsync, so only controllers of exactly
         /// LoadingSceneController count as the loading scene there.
         /// </summary>
-        private readonly Type LoadingSceneType = typeof(LoadingSceneController);
+        private readonly Type LoadingSceneControllerType = typeof(LoadingSceneController);
 
         /// <summary>
         /// Receives the active-scenes entry of the unloaded scene, which can be null when no entry
@@ -326,7 +326,7 @@ namespace Architecture.SceneManagement
             var allTasks = new List<UniTask>();
             foreach (var sceneInformation in ActiveScenes)
             {
-                if (sceneInformation.SceneController.GetType() == LoadingSceneType)
+                if (sceneInformation.SceneController.GetType() == LoadingSceneControllerType)
                 {
                     if (unloadLoadingScene)
                         toUnloadScenes.Add(sceneInformation);
